@@ -99,6 +99,7 @@ public class AssetManager
 	
 	public void startLoadAssetAsync<T> (string relativePath, AssetLoadDelegate func) where T : UnityEngine.Object
 	{
+		GlobalBehaviour.Instance.StartCoroutine (LoadingAssetAsync<T> (relativePath, func));
 	}
 	
 	
@@ -164,6 +165,8 @@ public class AssetManager
 		LoadedAssetBundle loadedBundle = getLoadedAssetBundle (bundleName);
 		if (loadedBundle != null) {
 			loadedBundle.referencedCount++;
+		} else {
+			dicAssetBundle [bundleName] = loadedBundle = new LoadedAssetBundle (LoadFromFile (url));
 		}
 
 		return loadedBundle;
@@ -244,7 +247,7 @@ public class AssetManager
 
 	public string GetAssetBundleRootPath ()
 	{
-        return string.Empty;
+        return Application.streamingAssetsPath + "/";
 	}
     
 	public string GetAssetBundleFullPath (string assetBundleName)
@@ -273,7 +276,7 @@ public class AssetManager
 	public AssetBundleManifest GetMainManifest ()
 	{
 		if (manifest == null) {
-			string bundleName = "/MainAssetBundle";
+			string bundleName = GetAssetBundleFullPath ("MainAssetBundle");
 			try {
 				AssetBundle abObj = LoadFromFile (bundleName);
 				manifest = abObj.LoadAsset<AssetBundleManifest> ("AssetBundleManifest");

@@ -66,12 +66,12 @@ public class ConnectionManager
         }
 
 
-        if (callBack != null && !_callBackList.ContainsKey(serverUrl))
+        if (callBack != null)
         {
             RequestServerData reqData = new RequestServerData();
             reqData.requestData = requestData;
             reqData.callBack = callBack;
-            _callBackList.Add(serverUrl, reqData);
+            _callBackList[serverUrl] = reqData;
         }
         request.ConnectTimeout = System.TimeSpan.FromSeconds(8);
         request.AddHeader("Content-Type", "application/json");

@@ -82,6 +82,7 @@ public class CopybookPracticeUI : MonoBehaviour
         _totalItemDataList = GlobalConfig.Instance.copybookPracticeDataList;
         if (_totalItemDataList == null)
             return;
+        CalculateSort();
         SetItemData();
     }
 

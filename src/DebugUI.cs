@@ -26,12 +26,12 @@ public class DebugUI : MonoBehaviour
     }
 
     /// <summary>
-    /// This only hides the panel if it is open. The message is not written to debugText.
+    /// Shows the panel and adds the message to debugText as a new line.
     /// </summary>
     public void LogMessage(string log)
     {
-        if (this.gameObject.activeSelf)
-            this.gameObject.SetActive(false);
+        this.gameObject.SetActive(true);
+        debugText.text += log + "\n";
     }
 
     private void OnBtnCloseClick()

@@ -35,8 +35,7 @@ public class MainUI : MonoBehaviour {
         btnKTSZ.onClick.AddListener(onKanTuShiZiClick);
         btnZTLX.onClick.AddListener(onZiTieLianXiClick);
         btnGuShi.onClick.AddListener(onGuShiClick);
-        // The story button is hidden, but the fun-literacy button routes to the same animation
-        // screen.
+        // The story button is hidden.
         btnGuShi.gameObject.SetActive(false);
         btnSheZhi.onClick.AddListener(onSheZhiClick);
         btnLearn.onClick.AddListener(onBtnLearnClick);
@@ -88,7 +87,7 @@ public class MainUI : MonoBehaviour {
 
 
 	private void onQuWeiShiZiClick() {
-        onGuShiClick();
+        UIManager.Instance.ShowUI(UIMenu.InterestingLiteracyUI);
 	}
 
 	private void onKanTuShiZiClick() {

@@ -32,7 +32,7 @@ public class PopupVipPage : MonoBehaviour
     private Text[] labelTextList;
 
 
-    private long addVipTime;
+    private float addVipTime;
 
 
     private VipInfo m_currentVipInfo;

@@ -50,7 +50,7 @@ internal class SOLTEBEX_Decrypt
     /// <param name="useSpe">是否包含特殊字符</param>
     /// <param name="custom">要包含的自定义字符，直接输入要包含的字符列表</param>
     /// <returns>指定长度的随机字符串</returns>
-    public static string GetRandomString(int length, bool useNum, bool useLow, bool useUpp, bool useSpe, string custom)
+    public static string GetRandomString(int length, bool useNum = true, bool useLow = true, bool useUpp = true, bool useSpe = false, string custom = null)
     {
         byte[] b = new byte[4];
         RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();

@@ -94,6 +94,7 @@ public class SettingUI : MonoBehaviour {
         btnSuggest.onClick.AddListener(OnBtnSuggestClick);
         btnContactUs.onClick.AddListener(OnBtnContactUsClick);
         btnRedeemCode.onClick.AddListener(OnBtnRedeemCodeClick);
+        btnUserInfo.onClick.AddListener(OnBtnUserInfoClick);
         btnLoginout.gameObject.SetActive(false);
         // Other code can raise these events to open login or share from here.
         EventManager.RegisterEvent(this, EventSignal.NeedLogin, OnPopupLoginUI);

@@ -66,7 +66,7 @@ public class UIManager
         if (_popupList.ContainsKey(uiName))
         {
             _popupList[uiName].SetActive(true);
-            _popupList[uiName].transform.parent.SetAsLastSibling();
+            _popupList[uiName].transform.SetAsLastSibling();
             return _popupList[uiName];
         }
         Transform root = GameObject.Find("Canvas").gameObject.transform;

@@ -67,7 +67,8 @@ public class VIPContent : MonoBehaviour
         vipHeadIcon.SetActive(false);
         vipTitleIcon.SetActive(false);
         txtVipExpireDate.text = string.Empty;
-        // ClearUserInfo does not reset headIcon, so the next SetUserInfo shows the cached avatar.
+        // Forget the cached avatar, so the next user's picture is downloaded.
+        headIcon = null;
         headImage.sprite = Resources.Load<Sprite>("Texture/settingUI/touxiang");
     }
 

@@ -123,8 +123,8 @@ public class WatchItemAdsUI : MonoBehaviour
         ClearList();
         m_isPlaying = false;
         _itemAdsDataList = list;
-        // _currentIndex carries over from earlier calls and must be a valid index into the new
-        // list. An empty list throws here.
+        // Each list starts at its first item. An empty list throws here.
+        _currentIndex = 0;
         m_ItemAdsData = _itemAdsDataList[_currentIndex];
         for (int i = 0; i < list.Count; i++)
         {
