@@ -207,7 +207,7 @@ public class CopybookPracticeUI : MonoBehaviour
     private void OnBuyCopybookPracticeDataSuccess()
     {
         GameObject ui = UIManager.Instance.ShowPopupUI(PopupUI.PopupCopybookPractice);
-        ui.GetComponent<PopupCopybookPractice>().InitData(_clickData, null, WriteFinishUpdateWordPicture);
+        ui.GetComponent<PopupCopybookPractice>().InitData(_clickData, GlobalConfig.Instance.GetWordData(_clickData.name), WriteFinishUpdateWordPicture);
     }
 
     /// <summary>

@@ -131,7 +131,7 @@ public class LiteracyContentUI : MonoBehaviour
         _hasAnsweredList.Clear();
         _totalPoint = 0;
         _isPlayingVideo = false;
-        _isGirlSaying = false;
+        _isGirlSaying = true;
         videoObject.transform.localPosition = videoStartPosition;
         tipsObject.transform.localPosition = tipsStartPosition;
         successObject.SetActive(false);
@@ -193,8 +193,8 @@ public class LiteracyContentUI : MonoBehaviour
             _correctImageList.Add(imageObj);
         }
 
-        // The girl slides in over 0.5 s. While she talks, word clicks are ignored. When her audio
-        // ends, she slides out and the first question starts.
+        // The girl slides in over 0.5 s. While she slides in and talks, word clicks are ignored.
+        // When her audio ends, she slides out and the first question starts.
         girlAnimationObject.transform.transform.DOLocalMove(Vector3.zero, 0.5f).OnComplete(() =>
         {
             girlAnimationObject.GetComponent<PictureSequence>().StartPlayAnimation();

@@ -39,7 +39,7 @@ public class LoginPage : MonoBehaviour
 
     private void OnBtnRuleClick()
     {
-        UIManager.Instance.ShowPopupUI(PopupUI.PopupUserRuleUI);
+        UIManager.Instance.ShowPopupUI(PopupUI.PopupUserRuleUI).GetComponent<PopupUserRuleUI>().Init();
     }
 
     private void UnityEditorFakeLogin()

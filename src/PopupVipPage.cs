@@ -203,6 +203,8 @@ public class PopupVipPage : MonoBehaviour
     private void OnBtnCloseClick()
     {
         NeedReopenUI = false;
+        // The next opening shows the first plan's price, so its toggle is checked again here.
+        toggleList[0].isOn = true;
 
         UIManager.Instance.ClosePopupUI(PopupUI.PopupVipPage);
     }
