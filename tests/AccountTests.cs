@@ -27,7 +27,7 @@ public class AccountTests
     public void SignInShowsProfileAndVipSignOutClearsThem()
     {
         SettingsTests.Settings("o_user_1");
-        SettingsTests.SignIn();
+        App.SignIn();
         Assert.Equal("小明", App.Text("vipContent/nameText"));
         App.Until(() => App.Text("txtPoint") == "当前积分: 150" && Avatar().name != "touxiang");
         Sprite first = Avatar();
@@ -38,7 +38,7 @@ public class AccountTests
         Assert.Equal(("", "touxiang", "当前积分: 0"), (App.Text("vipContent/nameText"), Avatar().name, App.Text("txtPoint")));
         Assert.True(App.Active("btnLogin") && UsersManager.Instance.userVo == null);
         Environment.SetEnvironmentVariable("WECHAT_OPENID", "o_user_2");
-        SettingsTests.SignIn();
+        App.SignIn();
         Assert.Equal("小红", App.Text("vipContent/nameText"));
         App.Until(() => App.Active("btnReVip") && Avatar().name != "touxiang");
         Assert.NotSame(first, Avatar());
@@ -94,7 +94,7 @@ public class AccountTests
     public void RedeemCodeGivesMonthsOnce()
     {
         SettingsTests.Settings("o_user_1");
-        SettingsTests.SignIn();
+        App.SignIn();
         App.Click("btnRedeemCode");
         App.Type("txtRedeemCode", "KID3M0003");
         App.Click("redeemPage/btnSubmit");
@@ -116,7 +116,7 @@ public class AccountTests
     public void OrderListShowsThePaidMembership()
     {
         SettingsTests.Settings("o_user_1");
-        SettingsTests.SignIn();
+        App.SignIn();
         App.Click("btnDownLoad");
         Assert.False(App.Active("PopupOrderListUI(Clone)/content/item(Clone)"));
         App.Click("PopupOrderListUI(Clone)/btnClose");
@@ -128,7 +128,7 @@ public class AccountTests
         App.Until(() => App.Active("btnReVip"));
         App.Click("SettingUI(Clone)/btnBack");
         App.Click("btnSetting");
-        SettingsTests.PassGate();
+        App.PassGate();
         App.Until(() => UsersManager.Instance.orderList.Count == 1);
         for (int i = 0; i < 2; i++)
         {

@@ -5,6 +5,7 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
@@ -80,6 +81,37 @@ static class App
             Player.RunFrame();
             Thread.Sleep(2);
         }
+    }
+
+    // The gate's answer button that shows the product (right) or another number.
+    public static string Answer(bool right)
+    {
+        Match m = Regex.Match(Text("txtQuestion"), @"(\d) x (\d)");
+        string product = (int.Parse(m.Groups[1].Value) * int.Parse(m.Groups[2].Value)).ToString();
+        return new[] { "btn_0", "btn_1", "btn_2" }.First(b => Text(b + "/Text") == product == right);
+    }
+
+    // Answers the open gate rightly until settings show (a distractor may show the product too).
+    public static void PassGate() => Until(() =>
+    {
+        if (Active("PopupParentalVerification(Clone)")) Click(Answer(true));
+        Frames(20);
+        return Active("SettingUI(Clone)");
+    });
+
+    // The settings screen from the home, through the parental gate.
+    public static void Settings()
+    {
+        Click("btnSetting");
+        PassGate();
+    }
+
+    // WeChat sign-in from the settings screen.
+    public static void SignIn()
+    {
+        Click("btnLogin");
+        Click("btnWechatLogin");
+        Until(() => UsersManager.Instance.IsUserInfoLoaded && Text("vipContent/nameText") != "");
     }
 
     public static GameObject Find(string name) => Player.FindActive(name);

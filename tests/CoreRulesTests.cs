@@ -9,18 +9,6 @@ using Xunit;
 
 public class CoreRulesTests
 {
-    // Home, then the settings screen through the parental gate, answering its question.
-    static void Settings(string openId = null)
-    {
-        App.Home(openId);
-        App.Click("btnSetting");
-        string[] q = App.Text("txtQuestion").Split(' ');
-        string answer = (int.Parse(q[0]) * int.Parse(q[2])).ToString();
-        for (int i = 0; ; i++)
-            if (App.Text("btn_" + i + "/Text") == answer) { App.Click("btn_" + i); break; }
-        App.Until(() => App.Active("SettingUI(Clone)"));
-    }
-
     static string Rule(string name) => File.ReadAllText(Path.Combine(Player.AssetsPath, "Resources/Text/" + name + ".txt"));
 
     static object Decrypt(string method, object arg) =>
@@ -36,7 +24,7 @@ public class CoreRulesTests
         App.Click("btnUse");
         Assert.Equal(Rule("use"), App.Text("txtRule"));
         App.Click("btnOK");
-        Settings();
+        SettingsTests.Settings();
         App.Click("btnVip");
         App.Click("btnRuleVip");
         Assert.Equal(Rule("vip"), App.Text("txtRule"));
@@ -67,7 +55,7 @@ public class CoreRulesTests
     [Fact]
     public void MembershipEndsOnceServerTimePassesItsExpiry()
     {
-        Settings("o_user_2");
+        SettingsTests.Settings("o_user_2");
         Assert.InRange(ConnectionManager.Instance.currentServerTime - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), -60, 60);
         App.Click("btnLogin");
         App.Click("btnWechatLogin");
@@ -84,7 +72,7 @@ public class CoreRulesTests
     [Fact]
     public void TimeLimitEndsTheApp()
     {
-        Settings();
+        SettingsTests.Settings();
         App.Click("btnTime");
         App.Toggle("timePage/Toggle1", true);
         App.Click("btnSubmit");
@@ -98,7 +86,7 @@ public class CoreRulesTests
     [Fact]
     public void TimeLimitZeroCancelsAndTypedMinutesOverrideThePreset()
     {
-        Settings();
+        SettingsTests.Settings();
         App.Click("btnTime");
         App.Type("inputText", "1");
         App.Click("btnSubmit");

@@ -64,7 +64,8 @@ public class LessonTests
         bool vip = vipUser != null;
         if (vip)
         {
-            PointsTests.SignIn();
+            App.Settings();
+            App.SignIn();
             App.Until(() => UsersManager.Instance.IsVip);
             App.Click("SettingUI(Clone)/btnBack");
         }
@@ -96,7 +97,8 @@ public class LessonTests
     public void PurchaseUnpaidShowsErrorPaidUnlocksAndServerKeepsOrder()
     {
         App.Home("o_user_1");
-        PointsTests.SignIn();
+        App.Settings();
+        App.SignIn();
         App.Click("SettingUI(Clone)/btnBack");
         OpenLesson(0);
         ClickChild("scrollViewContainer", 4);

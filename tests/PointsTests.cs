@@ -4,24 +4,6 @@ using Xunit;
 
 public class PointsTests
 {
-    // Settings through the parental gate.
-    static void Settings()
-    {
-        App.Click("btnSetting");
-        int[] f = App.Text("txtQuestion").Split('x', '=').Take(2).Select(s => int.Parse(s)).ToArray();
-        App.Click(new[] { "btn_0", "btn_1", "btn_2" }.First(b => App.Text(b + "/Text") == (f[0] * f[1]).ToString()));
-        App.Until(() => App.Active("SettingUI(Clone)"));
-    }
-
-    // WeChat sign-in from the settings; ends on the settings screen.
-    internal static void SignIn()
-    {
-        Settings();
-        App.Click("btnLogin");
-        App.Click("btnWechatLogin");
-        App.Until(() => UsersManager.Instance.IsUserInfoLoaded);
-    }
-
     internal static void Stroke()
     {
         Input.SetMouse(new Vector3(960, 540, 0), true);
@@ -52,12 +34,13 @@ public class PointsTests
     public void OnlinePointsAddOncePerCharacterAndShowInPopupAndSettings()
     {
         App.Home("o_user_1");
-        SignIn();
+        App.Settings();
+        App.SignIn();
         App.Click("SettingUI(Clone)/btnBack");
         LessonTests.OpenLesson(1);
         Assert.Equal("+5 155 5", Trace(0));
         Assert.Equal(" 155 5", Trace(0));
-        Settings();
+        App.Settings();
         Assert.Equal("当前积分: 155", App.Text("SettingUI(Clone)/txtPoint"));
     }
 
@@ -71,7 +54,8 @@ public class PointsTests
         Assert.Equal(5, PlayerPrefs.GetInt("pridarel_point"));
         Assert.Equal("c15=5", PlayerPrefs.GetString("pridarel_pointList"));
         App.Click("WatchItemAdsUI(Clone)/btnBack");
-        SignIn();
+        App.Settings();
+        App.SignIn();
         App.Until(() => UsersManager.Instance.point == 155);
         Assert.False(PlayerPrefs.HasKey("pridarel_pointList"));
         // Issue 10 mend 4: an award after the offline points were sent still shows its "+N".

@@ -9,34 +9,11 @@ using Xunit;
 
 public class SettingsTests
 {
-    // The gate's answer button that shows the product (right) or another number.
-    static string Answer(bool right)
-    {
-        Match m = Regex.Match(App.Text("txtQuestion"), @"(\d) x (\d)");
-        string product = (int.Parse(m.Groups[1].Value) * int.Parse(m.Groups[2].Value)).ToString();
-        return new[] { "btn_0", "btn_1", "btn_2" }.First(b => App.Text(b + "/Text") == product == right);
-    }
-
-    // Answers the open gate rightly until settings show (a distractor may show the product too).
-    internal static void PassGate() => App.Until(() =>
-    {
-        if (App.Active("PopupParentalVerification(Clone)")) App.Click(Answer(true));
-        App.Frames(20);
-        return App.Active("SettingUI(Clone)");
-    });
-
+    // Home, then the settings screen.
     internal static void Settings(string openId = null)
     {
         App.Home(openId);
-        App.Click("btnSetting");
-        PassGate();
-    }
-
-    internal static void SignIn()
-    {
-        App.Click("btnLogin");
-        App.Click("btnWechatLogin");
-        App.Until(() => App.Text("vipContent/nameText") != "");
+        App.Settings();
     }
 
     internal static string Printed(Action act)
@@ -53,12 +30,12 @@ public class SettingsTests
         App.Home();
         App.Click("btnSetting");
         Assert.Matches(@"^[1-9] x [1-9] = $", App.Text("txtQuestion"));
-        App.Click(Answer(false));
+        App.Click(App.Answer(false));
         App.Frames(30);
         Assert.Equal("", App.Text("txtAnswer"));
         Assert.True(App.Active("PopupParentalVerification(Clone)"));
         Assert.False(App.Active("SettingUI(Clone)"));
-        PassGate();
+        App.PassGate();
         Assert.False(App.Active("PopupParentalVerification(Clone)"));
         Assert.False(PopupParentalVerification.needShowSettingUI);
     }
@@ -104,7 +81,7 @@ public class SettingsTests
         UsersManager.Instance.AddHistory("我和家", "");
         UsersManager.Instance.AddHistory("大自然", "");
         App.Click("btnSetting");
-        PassGate();
+        App.PassGate();
         App.Click("btnHistroy");
         Assert.True(App.Active("HistoryUI(Clone)/list/Item1"));
         Assert.False(App.Active("HistoryUI(Clone)/list/Item2"));
@@ -123,7 +100,7 @@ public class SettingsTests
         Assert.False(App.Active("PopupSharePage(Clone)"));
         Assert.True(App.Active("loginPage"));
         App.Click("loginPage/btnClose");
-        SignIn();
+        App.SignIn();
         string printed = Printed(() =>
         {
             App.Click("btnShare");
@@ -140,7 +117,7 @@ public class SettingsTests
     {
         void Submit() => App.Click("PopupSubmitAddress(Clone)/btnSubmit");
         Settings("o_user_1");
-        SignIn();
+        App.SignIn();
         App.Until(() => UsersManager.Instance.point == 150);
         UIManager.Instance.ShowPopupUI(PopupUI.PopupSubmitAddress);
         App.Frames(2);
