@@ -31,7 +31,7 @@ static class Program
             string[] a = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (a[0] == "quit") break;
             if (a[0] == "wait") busyUntil = Time.realtimeSinceStartup + float.Parse(a[1]);
-            else if (a[0] == "show") Show();
+            else if (a[0] == "show") Show(GameObject.Find("Canvas").transform, "Canvas");
             else if (a[0] == "open") UIManager.Instance.ShowUI(Enum.Parse<UIMenu>(a[1]));
             else if (a[0] == "press" || a[0] == "move") Input.SetMouse(new Vector3(float.Parse(a[1]), float.Parse(a[2]), 0), a[0] == "press" || Input.GetMouseButton(0));
             else if (a[0] == "release") Input.SetMouse(Input.mousePosition, false);
@@ -42,16 +42,10 @@ static class Program
     static void Act(string[] a)
     {
         GameObject go = a.Length > 1 ? Player.FindActive(a[1]) : null;
-        Button button = go ? go.GetComponent<Button>() : null;
-        if (a[0] == "click" && button && button.interactable) button.onClick.Invoke();
-        else if (a[0] == "type" && go && go.GetComponent<InputField>()) go.GetComponent<InputField>().text = a.Length > 2 ? a[2] : "";
-        else if (a[0] == "toggle" && go && go.GetComponent<Toggle>()) go.GetComponent<Toggle>().isOn = a[2] == "on";
+        if (a[0] == "click" && go?.GetComponent<Button>() is Button b && b.interactable) b.onClick.Invoke();
+        else if (a[0] == "type" && go?.GetComponent<InputField>() is InputField f) f.text = a.Length > 2 ? a[2] : "";
+        else if (a[0] == "toggle" && go?.GetComponent<Toggle>() is Toggle t) t.isOn = a[2] == "on";
         else Console.WriteLine("cannot " + string.Join(" ", a));
-    }
-
-    static void Show()
-    {
-        Show(GameObject.Find("Canvas").transform, "Canvas");
     }
 
     static void Show(Transform t, string path)

@@ -27,6 +27,15 @@ public class DownLoadData {
 		}
 		return list;
 	}
+
+	/// <summary>
+	/// 启动时下载的资源
+	/// </summary>
+	public static ResourceData AddResource(string url, ResourceType type = ResourceType.Picture) {
+		ResourceData data = new ResourceData { url = url, type = type };
+		ResourceManager.Instance.AddResourceData(ref data);
+		return data;
+	}
 }
 
 /// <summary>
@@ -44,8 +53,7 @@ public class PictureLiteracyData : DownLoadData {
 	}
 
 	public void InitResourceData() {
-		iconResourceData = new ResourceData { url = iconUrl };
-		ResourceManager.Instance.AddResourceData(ref iconResourceData);
+		iconResourceData = AddResource(iconUrl);
 		for (int i = 0; i < itemList.Count; i++) {
 			itemList[i].iconResourceData = AddContent(itemList[i].iconUrl);
 			for (int j = 0; j < itemList[i].wordList.Count; j++) {
@@ -97,8 +105,7 @@ public class InterestingLiteracyData : BaseObject {
 	}
 
 	public void InitResourceData() {
-		iconResourceData = new ResourceData { url = iconUrl };
-		ResourceManager.Instance.AddResourceData(ref iconResourceData);
+		iconResourceData = DownLoadData.AddResource(iconUrl);
 	}
 }
 
@@ -133,8 +140,7 @@ public class WatchAnimationData {
 	}
 
 	public void InitResourceData() {
-		iconResourceData = new ResourceData { url = iconUrl };
-		ResourceManager.Instance.AddResourceData(ref iconResourceData);
+		iconResourceData = DownLoadData.AddResource(iconUrl);
 	}
 }
 
@@ -148,8 +154,7 @@ public class AnimationContentData : BaseObject {
 	}
 
 	public void InitResourceData() {
-		iconResourceData = new ResourceData { url = iconUrl };
-		ResourceManager.Instance.AddResourceData(ref iconResourceData);
+		iconResourceData = DownLoadData.AddResource(iconUrl);
 	}
 }
 
@@ -236,11 +241,8 @@ public class AnswerData {
 	}
 
 	public void InitResourceData() {
-		pictureData = new ResourceData { url = pictureUrl };
-		audioData = new ResourceData { url = audioUrl, type = ResourceType.Audio };
-		smAudioData = new ResourceData { url = smAudioUrl, type = ResourceType.Audio };
-		ResourceManager.Instance.AddResourceData(ref pictureData);
-		ResourceManager.Instance.AddResourceData(ref audioData);
-		ResourceManager.Instance.AddResourceData(ref smAudioData);
+		pictureData = DownLoadData.AddResource(pictureUrl);
+		audioData = DownLoadData.AddResource(audioUrl, ResourceType.Audio);
+		smAudioData = DownLoadData.AddResource(smAudioUrl, ResourceType.Audio);
 	}
 }

@@ -16,8 +16,8 @@ public class GlobalBehaviour : MonoBehaviour
         }
     }
 
-    private float _coolDownTime;
-    private float _coolDownSetAt;
+    // When the app ends (realtimeSinceStartup); 0: no limit.
+    private float _quitAt;
 
     void Awake()
     {
@@ -26,9 +26,9 @@ public class GlobalBehaviour : MonoBehaviour
 
     void Update()
     {
-        if (_coolDownTime > 0 && Time.realtimeSinceStartup - _coolDownSetAt >= _coolDownTime)
+        if (_quitAt > 0 && Time.realtimeSinceStartup >= _quitAt)
         {
-            _coolDownTime = 0;
+            _quitAt = 0;
             Application.Quit();
         }
     }
@@ -38,8 +38,7 @@ public class GlobalBehaviour : MonoBehaviour
     /// </summary>
     public void SetCoolDownTime(int seconds)
     {
-        _coolDownTime = seconds;
-        _coolDownSetAt = Time.realtimeSinceStartup;
+        _quitAt = seconds > 0 ? Time.realtimeSinceStartup + seconds : 0;
     }
 
     public string GetIPAddress()

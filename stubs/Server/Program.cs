@@ -155,10 +155,10 @@ public class BackendServer
             case "jifen/jifen_duihuan":
                 if (acc == null) return unknown;
                 if (new[] { "sjr", "tel", "add" }.Any(k => S(b, k) == "")) return Code(1, "收件人信息不能为空");
-                if (seed["gifts"][S(b, "product")] is not JsonNode cost) return Code(1, "没有这个礼品");
+                if (!int.TryParse(S(b, "jifen"), out int cost)) return Code(1, "jifen missing or not a number");
                 if (acc.Exchanges.Any(e => now - (long)e["time"] < Month)) return Code(2, "每月只能申请一次积分兑换"); // ConfigKeys.EXCHANGE_MONTH_LIMITIED
-                if (acc.Points < (int)cost) return Code(3, "积分不足");
-                acc.Points -= (int)cost;
+                if (acc.Points < cost) return Code(3, "积分不足");
+                acc.Points -= cost;
                 var record = b.DeepClone().AsObject();
                 record["time"] = now;
                 acc.Exchanges.Add(record);

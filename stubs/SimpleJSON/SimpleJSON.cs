@@ -69,23 +69,15 @@ namespace SimpleJSON
             }
         }
 
-        static JSONNode Number(IFormattable n) => new JSONData(n.ToString(null, CultureInfo.InvariantCulture), JsonValueKind.Number);
-
         public static bool operator ==(JSONNode a, object b) => a is null || ReferenceEquals(a, Null) ? b is null || ReferenceEquals(b, Null) : ReferenceEquals(a, b);
         public static bool operator !=(JSONNode a, object b) => !(a == b);
         public override bool Equals(object o) => this == o;
         public override int GetHashCode() => base.GetHashCode();
 
         public static implicit operator JSONNode(string s) => s == null ? Null : new JSONData(s, JsonValueKind.String);
-        public static implicit operator JSONNode(int n) => Number(n);
-        public static implicit operator JSONNode(long n) => Number(n);
-        public static implicit operator JSONNode(float n) => Number(n);
-        public static implicit operator JSONNode(bool b) => new JSONData(b ? "true" : "false", b ? JsonValueKind.True : JsonValueKind.False);
         public static implicit operator string(JSONNode d) => d?.Value;
         public static implicit operator int(JSONNode d) => d is null ? 0 : (int)d.AsDouble;
-        public static implicit operator long(JSONNode d) => d is null ? 0 : long.TryParse(d.Value, out var l) ? l : (long)d.AsDouble;
         public static implicit operator float(JSONNode d) => d is null ? 0 : d.AsFloat;
-        public static implicit operator bool(JSONNode d) => d is not null && (bool.TryParse(d.Value, out var b) ? b : d.AsDouble != 0);
     }
 
     public class JSONData : JSONNode

@@ -25,7 +25,6 @@ namespace UnityEngine
         }
 
         public void Call(string methodName, params object[] args) => Invoke(methodName, target, args);
-        public T Call<T>(string methodName, params object[] args) => Wrap<T>(Invoke(methodName, target, args));
         public T CallStatic<T>(string methodName, params object[] args) => Wrap<T>(Invoke(methodName, null, args));
 
         object Invoke(string methodName, object on, object[] args)

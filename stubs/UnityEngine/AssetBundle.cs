@@ -77,7 +77,7 @@ namespace UnityEngine
                 asset = type == typeof(Sprite) ? Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)) : tex;
             }
             else if (ext == ".wav" || ext == ".mp3")
-                asset = AudioClip.FromBytes(b, stem, ext == ".wav" ? AudioType.WAV : AudioType.MPEG);
+                asset = AudioClip.FromBytes(b, stem);
             else if (ext == ".prefab")
                 asset = Layout.LoadPrefab(System.Text.Encoding.UTF8.GetString(b), stem);
             else

@@ -11,7 +11,6 @@ namespace UnityEngine;
 public static class Time
 {
     internal static int frames;
-    public static int frameCount => frames;
     public static float time => frames / 30f;
     public static float realtimeSinceStartup => time;
     public static float deltaTime => 1 / 30f;
@@ -47,7 +46,7 @@ public static class Application
     public static void Quit() => Player.HasQuit = true;
 }
 
-// Each value is kept as "<kind>:<text>", kind i (int), f (float) or s (string).
+// Each value is kept as "<kind>:<text>", kind i (int) or s (string).
 public static class PlayerPrefs
 {
     static Dictionary<string, string> prefs;
@@ -72,27 +71,19 @@ public static class PlayerPrefs
     }
 
     public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i') is string s ? int.Parse(s) : defaultValue;
-    public static float GetFloat(string key, float defaultValue = 0) =>
-        Get(key, 'f') is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
     public static string GetString(string key, string defaultValue = "") => Get(key, 's') ?? defaultValue;
     public static void SetInt(string key, int value) => Set(key, 'i', value.ToString(CultureInfo.InvariantCulture));
-    public static void SetFloat(string key, float value) => Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
     public static void SetString(string key, string value) => Set(key, 's', value);
     public static bool HasKey(string key) => P.ContainsKey(key);
     public static void DeleteKey(string key)
     {
         if (P.Remove(key)) Save();
     }
-    public static void DeleteAll()
-    {
-        P.Clear();
-        Save();
-    }
-    public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(P));
+    static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(P));
 }
 
-// GameObject: a layout (Resources/<path>.json) as a prefab asset; TextAsset .txt; Sprite / Texture2D .png;
-// AudioClip .wav or .mp3; a Component type: that component of the layout's root. Missing file: null.
+// GameObject: a layout (Resources/<path>.json) as a prefab asset; TextAsset .txt; Sprite .png;
+// AudioClip .wav or .mp3. Missing file: null.
 public static class Resources
 {
     internal static readonly Dictionary<(Type, string), Object> cache = new Dictionary<(Type, string), Object>();
@@ -102,13 +93,11 @@ public static class Resources
     public static Object Load(string path, Type type)
     {
         if (type == typeof(GameObject)) return Layout.Load(path);
-        if (typeof(Component).IsAssignableFrom(type)) return Layout.Load(path)?.GetComponent(type);
         if (cache.TryGetValue((type, path), out Object o)) return o;
         string f = Path.Combine(Player.AssetsPath, "Resources", path);
         string File(string ext) => System.IO.File.Exists(f + ext) ? f + ext : null;
         if (type == typeof(TextAsset) && File(".txt") != null) o = new TextAsset(System.IO.File.ReadAllText(f + ".txt"));
         else if (type == typeof(Sprite) && File(".png") != null) o = Sprite.LoadFile(f + ".png");
-        else if ((type == typeof(Texture2D) || type == typeof(Texture)) && File(".png") != null) o = Texture2D.LoadFile(f + ".png");
         else if (type == typeof(AudioClip) && (File(".wav") ?? File(".mp3")) is string clip) o = AudioClip.LoadFile(clip);
         if (o == null) return null;
         o.name = Path.GetFileName(path);

@@ -9,7 +9,7 @@ public class MonoBehaviour : Behaviour
 {
     internal bool awoken, onEnabled, started;
 
-    // Brings the Awake / OnEnable / OnDisable state in line with the object's activity and `enabled`.
+    // Brings the Awake / OnEnable / OnDisable state in line with the object's activity.
     internal void Refresh()
     {
         if (!awoken && go.activeInHierarchy)
@@ -19,7 +19,7 @@ public class MonoBehaviour : Behaviour
             Player.starts.Add(this);
             Player.Call(this, "Awake");
         }
-        bool on = awoken && enabled && go.activeInHierarchy;
+        bool on = go.activeInHierarchy;
         if (on && !onEnabled)
         {
             onEnabled = true;
@@ -40,17 +40,10 @@ public class MonoBehaviour : Behaviour
         return null;
     }
 
-    public void StopCoroutine(Coroutine routine)
-    {
-        if (routine != null) routine.done = true;
-    }
-
     public void StopAllCoroutines()
     {
         foreach (Coroutine c in Player.coroutines) if (c.owner == this) c.done = true;
     }
-
-    public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, 0);
 
     public void InvokeRepeating(string methodName, float time, float repeatRate) =>
         Player.timers.Add(new Player.Timer { owner = this, method = methodName, at = Time.time + time, repeat = repeatRate });
@@ -58,9 +51,7 @@ public class MonoBehaviour : Behaviour
     public void CancelInvoke() => Player.timers.RemoveAll(t => t.owner == this);
 }
 
-public class YieldInstruction { }
-
-public sealed class Coroutine : YieldInstruction
+public sealed class Coroutine
 {
     internal MonoBehaviour owner;
     internal IEnumerator routine;
@@ -71,13 +62,13 @@ public sealed class Coroutine : YieldInstruction
     internal Coroutine waiter;
 }
 
-public sealed class WaitForSeconds : YieldInstruction
+public sealed class WaitForSeconds
 {
     internal float seconds;
     public WaitForSeconds(float seconds) => this.seconds = seconds;
 }
 
-public sealed class WaitForEndOfFrame : YieldInstruction { }
+public sealed class WaitForEndOfFrame { }
 
 public abstract class CustomYieldInstruction : IEnumerator
 {

@@ -11,23 +11,22 @@ public delegate void UnityAction<T0>(T0 arg0);
 
 public abstract class UnityEventBase
 {
-    // A persistent call: a method on a target; with a fixed argument, or the event's own when `dynamic`.
+    // A persistent call: a method on a target with its fixed arguments (none, or the one set in the layout).
     internal sealed class Call
     {
         public Object target;
         public MethodInfo method;
-        public object arg;
-        public bool dynamic;
+        public object[] args;
     }
 
     internal List<Call> calls = new List<Call>();
 
-    protected void InvokePersistent(object eventArg)
+    protected void InvokePersistent()
     {
         if (Layout.building > 0) return;
         foreach (Call c in calls.ToArray())
             if (c.target)
-                try { c.method.Invoke(c.target, c.method.GetParameters().Length == 0 ? null : new[] { c.dynamic ? eventArg : c.arg }); }
+                try { c.method.Invoke(c.target, c.args); }
                 catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
     }
 }
@@ -36,11 +35,9 @@ public class UnityEvent : UnityEventBase
 {
     readonly List<UnityAction> listeners = new List<UnityAction>();
     public void AddListener(UnityAction call) => listeners.Add(call);
-    public void RemoveListener(UnityAction call) => listeners.Remove(call);
-    public void RemoveAllListeners() => listeners.Clear();
     public void Invoke()
     {
-        InvokePersistent(null);
+        InvokePersistent();
         if (Layout.building == 0) foreach (UnityAction a in listeners.ToArray()) a();
     }
 }
@@ -49,11 +46,9 @@ public class UnityEvent<T0> : UnityEventBase
 {
     readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
     public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-    public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-    public void RemoveAllListeners() => listeners.Clear();
     public void Invoke(T0 arg0)
     {
-        InvokePersistent(arg0);
+        InvokePersistent();
         if (Layout.building == 0) foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0);
     }
 }

@@ -17,17 +17,14 @@ public class Object
     public override bool Equals(object o) => o is Object u ? this == u : o == null && destroyed;
     public override int GetHashCode() => base.GetHashCode();
     public override string ToString() => $"{name} ({GetType().FullName})";
-    internal Object Copy() => (Object)MemberwiseClone();
 
     public static void Destroy(Object obj) { if (obj) Player.destroyQueue.Add(obj); }
-    public static T Instantiate<T>(T original) where T : Object => Layout.Instantiate(original, null, null, null);
     public static T Instantiate<T>(T original, Transform parent) where T : Object => Layout.Instantiate(original, parent, null, null);
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Layout.Instantiate(original, null, position, rotation);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Layout.Instantiate(original, parent, position, rotation);
 
     public static T FindObjectOfType<T>() where T : Object
     {
-        foreach (GameObject g in Player.All(true))
+        foreach (GameObject g in Player.All())
         {
             if (g is T t) return t;
             foreach (Component c in g.comps) if (c is T tc) return tc;
@@ -74,24 +71,13 @@ public sealed class GameObject : Object
 
     public Component GetComponent(Type type) => comps.Find(type.IsInstanceOfType);
 
-    public T GetComponentInChildren<T>(bool includeInactive = false)
+    // Depth first, active objects only.
+    public T GetComponentInChildren<T>()
     {
-        T[] all = GetComponentsInChildren<T>(includeInactive);
-        return all.Length > 0 ? all[0] : default;
-    }
-
-    public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-    {
-        var list = new List<T>();
-        Collect(this, includeInactive, list);
-        return list.ToArray();
-    }
-
-    static void Collect<T>(GameObject g, bool inactive, List<T> list)
-    {
-        if (!inactive && !g.activeInHierarchy) return;
-        foreach (Component c in g.comps) if (c is T t) list.Add(t);
-        foreach (Transform ch in g.transform.children) Collect(ch.go, inactive, list);
+        if (!activeInHierarchy) return default;
+        foreach (Component c in comps) if (c is T t) return t;
+        foreach (Transform ch in transform.children) if (ch.go.GetComponentInChildren<T>() is T t) return t;
+        return default;
     }
 
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -130,21 +116,9 @@ public class Component : Object
     public Transform transform => go.transform;
     public override string name { get => go.name; set => go.name = value; }
     public T GetComponent<T>() => go.GetComponent<T>();
-    public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 }
 
 public class Behaviour : Component
 {
-    [SerializeField] bool m_Enabled = true;
-    public bool enabled
-    {
-        get => m_Enabled;
-        set
-        {
-            if (m_Enabled == value) return;
-            m_Enabled = value;
-            (this as MonoBehaviour)?.Refresh();
-        }
-    }
-    public bool isActiveAndEnabled => m_Enabled && go.activeInHierarchy;
+    public bool isActiveAndEnabled => go.activeInHierarchy;
 }

@@ -15,7 +15,6 @@ public class Transform : Component
     internal List<Transform> Siblings => parentT != null ? parentT.children : go.scene ? Player.roots : null;
 
     public Transform parent { get => parentT; set => SetParent(value, true); }
-    public void SetParent(Transform p) => SetParent(p, true);
     public void SetParent(Transform p, bool worldPositionStays)
     {
         if (ReferenceEquals(p, parentT)) return;
@@ -45,14 +44,13 @@ public class Transform : Component
         return t;
     }
 
-    public void SetSiblingIndex(int index)
+    public void SetAsLastSibling()
     {
         List<Transform> s = Siblings;
         if (s == null) return;
         s.Remove(this);
-        s.Insert(Mathf.Clamp(index, 0, s.Count), this);
+        s.Add(this);
     }
-    public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
     public Vector3 localPosition { get => pos; set => pos = value; }
     public Vector3 localScale { get => scale; set => scale = value; }
@@ -67,7 +65,6 @@ public class Transform : Component
             pos = new Vector3(Div(d.x, s.x), Div(d.y, s.y), Div(d.z, s.z));
         }
     }
-    public Quaternion localRotation { get => rot; set { rot = value; euler = value.eulerAngles; } }
     public Vector3 localEulerAngles { get => euler; set { euler = value; rot = Quaternion.Euler(value); } }
     public Quaternion rotation
     {
@@ -75,7 +72,8 @@ public class Transform : Component
         set
         {
             Quaternion p = parentT == null ? Quaternion.identity : parentT.rotation;
-            localRotation = new Quaternion(-p.x, -p.y, -p.z, p.w) * value;
+            rot = new Quaternion(-p.x, -p.y, -p.z, p.w) * value;
+            euler = rot.eulerAngles;
         }
     }
 }
@@ -85,6 +83,4 @@ public sealed class RectTransform : Transform
     internal Vector2 size = new Vector2(100, 100), piv = new Vector2(0.5f, 0.5f);
     public Vector2 sizeDelta { get => size; set => size = value; }
     public Vector2 pivot { get => piv; set => piv = value; }
-    public Vector2 anchoredPosition { get => pos; set => pos = new Vector3(value.x, value.y, pos.z); }
-    public Rect rect => new Rect(-piv.x * size.x, -piv.y * size.y, size.x, size.y);
 }

@@ -14,10 +14,10 @@ namespace UnityEngine
             mousePosition = screenPos;
             if (Input.pressed == pressed) return;
             Input.pressed = pressed;
-            changedFrame = Time.frameCount;
+            changedFrame = Time.frames;
         }
 
         public static bool GetMouseButton(int button) => button == 0 && pressed;
-        public static bool GetMouseButtonDown(int button) => GetMouseButton(button) && Time.frameCount == changedFrame + 1;
+        public static bool GetMouseButtonDown(int button) => GetMouseButton(button) && Time.frames == changedFrame + 1;
     }
 }

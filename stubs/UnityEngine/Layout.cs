@@ -22,8 +22,7 @@ internal static class Layout
     internal static T Instantiate<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
     {
         if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-        GameObject src = original as GameObject ?? (original as Component)?.go;
-        if (src == null) return (T)original.Copy();
+        GameObject src = original as GameObject ?? (original as Component).go;
         var map = new Dictionary<Object, Object>();
         GameObject g = Clone(new List<GameObject> { src }, parent, map)[0];
         g.name = src.name + "(Clone)";
@@ -88,7 +87,7 @@ internal static class Layout
             case string _: case ValueType _: return v;
             case UnityEventBase e:
                 var ne = (UnityEventBase)Activator.CreateInstance(e.GetType(), true);
-                ne.calls = e.calls.ConvertAll(c => new UnityEventBase.Call { target = (Object)Copy(c.target, map), method = c.method, arg = c.arg, dynamic = c.dynamic });
+                ne.calls = e.calls.ConvertAll(c => new UnityEventBase.Call { target = (Object)Copy(c.target, map), method = c.method, args = c.args });
                 return ne;
             case Array a:
                 Array na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
@@ -222,19 +221,16 @@ internal static class Layout
             foreach (JsonElement x in v.EnumerateArray()) l.Add(Value(x, type.GetGenericArguments()[0], null, root));
             return l;
         }
-        if (type.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(type, v.GetString()) : Enum.ToObject(type, v.GetInt64());
-        if (type == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
+        if (type.IsEnum) return Enum.Parse(type, v.GetString());
+        if (type == typeof(string)) return v.GetString();
         if (type == typeof(bool)) return v.GetBoolean();
         if (type.IsPrimitive) return Convert.ChangeType(v.GetDouble(), type);
-        if (v.ValueKind == JsonValueKind.Array && (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color)))
-        {
-            float[] f = v.EnumerateArray().Select(x => x.GetSingle()).ToArray();
-            float F(int i, float d) => i < f.Length ? f[i] : d;
-            return type == typeof(Vector2) ? new Vector2(F(0, 0), F(1, 0))
-                : type == typeof(Vector3) ? new Vector3(F(0, 0), F(1, 0), F(2, 0))
-                : (object)new Color(F(0, 0), F(1, 0), F(2, 0), F(3, 1));
-        }
-        return JsonSerializer.Deserialize(v.GetRawText(), type, new JsonSerializerOptions { IncludeFields = true });
+        // Vector2, Vector3 or Color from [x, y, z] / [r, g, b, a].
+        float[] f = v.EnumerateArray().Select(x => x.GetSingle()).ToArray();
+        float F(int i, float d) => i < f.Length ? f[i] : d;
+        return type == typeof(Vector2) ? new Vector2(F(0, 0), F(1, 0))
+            : type == typeof(Vector3) ? new Vector3(F(0, 0), F(1, 0), F(2, 0))
+            : (object)new Color(F(0, 0), F(1, 0), F(2, 0), F(3, 1));
     }
 
     // {"target": path, "component": type name (omitted: the GameObject), "method": name, "arg": value (optional)}
@@ -245,13 +241,8 @@ internal static class Layout
         string name = l.GetProperty("method").GetString();
         MethodInfo m = (target ? Player.Method(target.GetType(), name) : null)
             ?? throw new InvalidOperationException($"no method {name} on {l.GetProperty("target").GetString()}");
-        var call = new UnityEventBase.Call { target = target, method = m };
         ParameterInfo[] ps = m.GetParameters();
-        if (ps.Length == 1)
-        {
-            if (l.TryGetProperty("arg", out JsonElement a)) call.arg = Value(a, ps[0].ParameterType, null, root);
-            else call.dynamic = true;
-        }
-        return call;
+        object arg = ps.Length == 1 && l.TryGetProperty("arg", out JsonElement a) ? Value(a, ps[0].ParameterType, null, root) : null;
+        return new UnityEventBase.Call { target = target, method = m, args = ps.Length == 0 ? null : new[] { arg } };
     }
 }

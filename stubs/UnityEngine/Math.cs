@@ -9,8 +9,6 @@ public struct Vector2
     public float x, y;
     public Vector2(float x, float y) { this.x = x; this.y = y; }
     public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-    public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-    public override string ToString() => $"({x:F2}, {y:F2})";
 }
 
 public struct Vector3
@@ -43,8 +41,7 @@ public struct Quaternion
         float s = (float)Math.Sin(h);
         return new Quaternion(ax * s, ay * s, az * s, (float)Math.Cos(h));
     }
-    public static Quaternion Euler(float x, float y, float z) => Axis(y, 0, 1, 0) * Axis(x, 1, 0, 0) * Axis(z, 0, 0, 1);
-    public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
+    public static Quaternion Euler(Vector3 e) => Axis(e.y, 0, 1, 0) * Axis(e.x, 1, 0, 0) * Axis(e.z, 0, 0, 1);
     public Vector3 eulerAngles
     {
         get
@@ -72,16 +69,14 @@ public struct Color32
 {
     public byte r, g, b, a;
     public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-    static byte B(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255);
+    static byte B(float f) => (byte)Math.Round(Math.Clamp(f, 0, 1) * 255);
     public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
-    public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
 }
 
 public struct Rect
 {
     public float x, y, width, height;
     public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-    public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
 }
 
 public static class Mathf
@@ -89,14 +84,9 @@ public static class Mathf
     public static float Ceil(float f) => (float)Math.Ceiling(f);
     public static int CeilToInt(float f) => (int)Math.Ceiling(f);
     public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
-    public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
 }
 
 public static class Random
 {
-    static System.Random rng => System.Random.Shared;
-    public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
-    public static float Range(float min, float max) => min + (max - min) * value;
-    public static float value => (float)rng.Next(0, 1 << 24) / ((1 << 24) - 1);
+    public static int Range(int min, int max) => max <= min ? min : System.Random.Shared.Next(min, max);
 }

@@ -6,7 +6,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum AudioType { UNKNOWN, ACC, AIFF, IT, MOD, MPEG, OGGVORBIS, S3M, WAV, XM, XMA, VAG, AUDIOQUEUE }
+    public enum AudioType { MPEG = 13 }
 
     public class AudioClip : Object
     {
@@ -15,15 +15,14 @@ namespace UnityEngine
         static readonly int[] Mpeg1Kbps = { 0, 32, 40, 48, 56, 64, 80, 96, 112, 128, 160, 192, 224, 256, 320 };
         static readonly int[] Mpeg2Kbps = { 0, 8, 16, 24, 32, 40, 48, 56, 64, 80, 96, 112, 128, 144, 160 };
 
-        internal static AudioClip LoadFile(string file) =>
-            FromBytes(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file),
-                file.EndsWith(".wav", StringComparison.OrdinalIgnoreCase) ? AudioType.WAV : AudioType.MPEG);
+        internal static AudioClip LoadFile(string file) => FromBytes(File.ReadAllBytes(file), Path.GetFileNameWithoutExtension(file));
 
-        internal static AudioClip FromBytes(byte[] b, string name, AudioType type)
+        // A RIFF file is a WAV; anything else is read as MPEG audio.
+        internal static AudioClip FromBytes(byte[] b, string name) => new AudioClip
         {
-            if (b.Length > 12 && b[0] == 'R' && b[1] == 'I' && b[2] == 'F' && b[3] == 'F') type = AudioType.WAV;
-            return new AudioClip { name = name, length = type == AudioType.WAV ? WavLength(b) : MpegLength(b) };
-        }
+            name = name,
+            length = b.Length > 12 && b[0] == 'R' && b[1] == 'I' && b[2] == 'F' && b[3] == 'F' ? WavLength(b) : MpegLength(b)
+        };
 
         static float WavLength(byte[] b)
         {

@@ -35,9 +35,7 @@ public static class Player
     {
         if (!File.Exists(layoutPath)) layoutPath = Path.Combine(AssetsPath, layoutPath.EndsWith(".json") ? layoutPath : layoutPath + ".json");
         GameObject file = Layout.LoadPrefab(File.ReadAllText(layoutPath), Path.GetFileNameWithoutExtension(layoutPath));
-        var sources = new List<GameObject>();
-        foreach (Transform t in file.transform.children) sources.Add(t.go);
-        List<GameObject> made = Layout.Clone(sources, null, new Dictionary<Object, Object>());
+        List<GameObject> made = Layout.Clone(file.transform.children.ConvertAll(t => t.go), null, new Dictionary<Object, Object>());
         foreach (GameObject g in made) if (g.activeInHierarchy) Walk(g);
         return made.Count > 0 ? made[0] : null;
     }
@@ -110,31 +108,31 @@ public static class Player
         catch (Exception e) { Debug.LogException(e); }
     }
 
-    // Every scene object, parents before children (in drawing order); only active ones if asked.
-    internal static IEnumerable<GameObject> All(bool activeOnly)
+    // Every active scene object, parents before children (in drawing order).
+    internal static IEnumerable<GameObject> All()
     {
         var stack = new Stack<Transform>();
         for (int i = roots.Count - 1; i >= 0; i--) stack.Push(roots[i]);
         while (stack.Count > 0)
         {
             Transform t = stack.Pop();
-            if (activeOnly && !t.go.activeInHierarchy) continue;
+            if (!t.go.activeInHierarchy) continue;
             yield return t.go;
             for (int i = t.children.Count - 1; i >= 0; i--) stack.Push(t.children[i]);
         }
     }
 
-    // A path matches by its trailing segments ("/A/B" must start at a root); first or last active match.
+    // A path matches by its trailing segments; first or last active match.
     internal static GameObject Search(string path, bool first)
     {
-        string[] parts = path.TrimStart('/').Split('/');
+        string[] parts = path.Split('/');
         GameObject found = null;
-        foreach (GameObject g in All(true))
+        foreach (GameObject g in All())
         {
             Transform t = g.transform;
             int i = parts.Length - 1;
             for (; i >= 0 && t != null && t.name == parts[i]; i--) t = t.parentT;
-            if (i >= 0 || path.StartsWith("/") && t != null) continue;
+            if (i >= 0) continue;
             if (first) return g;
             found = g;
         }

@@ -9,7 +9,7 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
     public class Texture : Object
     {
@@ -34,7 +34,7 @@ namespace UnityEngine
 
         internal static Texture2D LoadFile(string pngFile)
         {
-            var t = new Texture2D(2, 2) { name = Path.GetFileNameWithoutExtension(pngFile) };
+            var t = new Texture2D(2, 2);
             return t.LoadImage(File.ReadAllBytes(pngFile)) ? t : null;
         }
 
@@ -78,6 +78,14 @@ namespace UnityEngine
         public byte[] EncodeToPNG()
         {
             int n = format == TextureFormat.RGB24 ? 3 : 4;
+            using var stream = new MemoryStream();
+            new ImageWriter().WritePng(Bytes(pixels, width, height, n), width, height, (StbImageWriteSharp.ColorComponents)n, stream);
+            return stream.ToArray();
+        }
+
+        // Pixels (rows bottom-up) as n bytes each (RGB or RGBA), rows top-down.
+        internal static byte[] Bytes(Color32[] pixels, int width, int height, int n)
+        {
             var data = new byte[width * height * n];
             for (int y = 0; y < height; y++)
                 for (int x = 0; x < width; x++)
@@ -87,33 +95,23 @@ namespace UnityEngine
                     data[i] = c.r; data[i + 1] = c.g; data[i + 2] = c.b;
                     if (n == 4) data[i + 3] = c.a;
                 }
-            using var stream = new MemoryStream();
-            new ImageWriter().WritePng(data, width, height, n == 3 ? StbImageWriteSharp.ColorComponents.RedGreenBlue : StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
-            return stream.ToArray();
+            return data;
         }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect };
 
-        internal static Sprite LoadFile(string pngFile)
-        {
-            var t = Texture2D.LoadFile(pngFile);
-            if (t == null) return null;
-            var s = Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
-            s.name = t.name;
-            return s;
-        }
+        internal static Sprite LoadFile(string pngFile) =>
+            Texture2D.LoadFile(pngFile) is Texture2D t ? new Sprite { rect = new Rect(0, 0, t.width, t.height) } : null;
     }
 
     public class TextAsset : Object
     {
-        public byte[] bytes { get; }
+        readonly byte[] bytes;
         public string text => System.Text.Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
 
         public TextAsset(string text) => bytes = System.Text.Encoding.UTF8.GetBytes(text);
@@ -135,7 +133,6 @@ namespace UnityEngine
 
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight) { }
 
-        public bool isPlaying => image != null;
         public override int width => image?.width ?? 16;
         public override int height => image?.height ?? 16;
 

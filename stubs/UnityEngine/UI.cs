@@ -16,19 +16,8 @@ namespace UnityEngine.UI
     {
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
-        [SerializeField] ToggleGroup m_Group;
+        public ToggleGroup group;
         [SerializeField] bool m_IsOn;
-
-        public ToggleGroup group
-        {
-            get => m_Group;
-            set
-            {
-                OnDisable();
-                m_Group = value;
-                if (isActiveAndEnabled) OnEnable();
-            }
-        }
 
         public bool isOn
         {
@@ -44,7 +33,7 @@ namespace UnityEngine.UI
                         foreach (var t in group.toggles.ToArray())
                             if (t != this) t.isOn = false;
                     }
-                    else if (!group.allowSwitchOff && !group.toggles.Exists(t => t.m_IsOn))
+                    else if (!group.toggles.Exists(t => t.m_IsOn))
                     {
                         m_IsOn = true;
                         return;
@@ -54,13 +43,12 @@ namespace UnityEngine.UI
             }
         }
 
-        void OnEnable() { if (m_Group != null) m_Group.toggles.Add(this); }
-        void OnDisable() { if (m_Group != null) m_Group.toggles.Remove(this); }
+        void OnEnable() { if (group != null) group.toggles.Add(this); }
+        void OnDisable() { if (group != null) group.toggles.Remove(this); }
     }
 
     public class ToggleGroup : MonoBehaviour
     {
-        public bool allowSwitchOff;
         internal List<Toggle> toggles = new List<Toggle>();
     }
 
@@ -72,7 +60,6 @@ namespace UnityEngine.UI
     public class Text : MonoBehaviour
     {
         public string text = "";
-        public Color color = new Color(0.196f, 0.196f, 0.196f, 1);
     }
 
     public class Image : MonoBehaviour

@@ -35,7 +35,6 @@ namespace UnityEngine.Video
         public bool isPrepared => prepared;
         public bool isPlaying => playing && prepared && (isLooping || frame < Frames);
         public ulong frameCount => prepared ? (ulong)Frames : 0;
-        public double length => prepared ? (double)Frames / Fps : 0;
         public Texture texture => prepared ? frameTexture ??= new Texture2D(640, 360) : null;
 
         public long frame
@@ -97,6 +96,5 @@ namespace UnityEngine.Video
         }
 
         public AudioSource GetTargetAudioSource(ushort trackIndex) => trackIndex == 0 ? targetAudioSource : null;
-        public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { if (trackIndex == 0) targetAudioSource = source; }
     }
 }

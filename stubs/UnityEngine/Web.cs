@@ -34,7 +34,7 @@ namespace UnityEngine
         public bool isDone { get; private set; }
         public string error { get; private set; }
         public float progress => isDone ? 1 : 0;
-        public byte[] bytes => data ?? new byte[0];
+        byte[] bytes => data ?? new byte[0];
         public string text => System.Text.Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
         public override bool keepWaiting => !isDone;
 
@@ -85,7 +85,7 @@ namespace UnityEngine
         }
 
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) =>
-            AudioClip.FromBytes(bytes, Path.GetFileNameWithoutExtension(new Uri(url).AbsolutePath), audioType);
+            AudioClip.FromBytes(bytes, Path.GetFileNameWithoutExtension(new Uri(url).AbsolutePath));
 
         public void Dispose() => cancel.Cancel();
     }
