@@ -109,6 +109,10 @@ public class AccountTests
             App.Click("redeemPage/btnSubmit");
             Assert.Equal(code == "KID3M0003" ? "兑换码已被使用" : "兑换码无效", Message());
         }
+        // The redeemed membership is the order list's membership row, at no price.
+        App.Until(() => UsersManager.Instance.orderList.Count == 1);
+        App.Click("btnDownLoad");
+        Assert.StartsWith("会员类型 : 季度会员,  到期时间 : " + In90Days() + ",  价格 : 0元", App.Text("content/item(Clone)/Text"));
     }
 
     // A paid membership (the test switches the pay stand-in to paid) is listed once per opening.

@@ -117,9 +117,7 @@ public class BackendServer
                 {
                     var plan = seed["plans"].AsArray().FirstOrDefault(p => p["t_id"].ToString() == product);
                     if (plan == null) return Code(1, "没有这个会员套餐");
-                    Grant(acc, (int)plan["months"], now);
-                    acc.VipOrder = new JsonObject { ["uservipproduct"] = product, ["uservipproductname"] = plan["t_title"].DeepClone(), ["uservipprice"] = price,
-                        ["uservipbegintime"] = acc.VipBegin.ToString(), ["uservipendtime"] = acc.VipEnd.ToString(), ["userordertime"] = now.ToString() };
+                    Grant(acc, plan, price, now);
                 }
                 else
                 {
@@ -137,7 +135,9 @@ public class BackendServer
                 if (usedCodes.Contains(code)) return Code(2, "兑换码已被使用");
                 if (seed["codes"][code] is not JsonNode months) return Code(3, "兑换码无效");
                 usedCodes.Add(code);
-                Grant(acc, (int)months, now);
+                var redeemed = seed["plans"].AsArray().FirstOrDefault(p => (int)p["months"] == (int)months);
+                if (redeemed != null) Grant(acc, redeemed, "0", now); // recorded as the membership order; nothing was paid
+                else Grant(acc, (int)months, now);
                 return Code(0, "兑换成功，获得" + months + "个月会员");
             case "jifen/jifen_query":
                 return new JsonObject { ["jifen"] = acc?.Points ?? 0 };
@@ -178,6 +178,14 @@ public class BackendServer
     {
         if (acc.VipEnd <= now) acc.VipBegin = acc.VipEnd = now;
         acc.VipEnd += months * Month;
+    }
+
+    // A plan's membership, recorded as the user's membership order.
+    static void Grant(Account acc, JsonNode plan, string price, long now)
+    {
+        Grant(acc, (int)plan["months"], now);
+        acc.VipOrder = new JsonObject { ["uservipproduct"] = plan["t_id"].ToString(), ["uservipproductname"] = plan["t_title"].DeepClone(), ["uservipprice"] = price,
+            ["uservipbegintime"] = acc.VipBegin.ToString(), ["uservipendtime"] = acc.VipEnd.ToString(), ["userordertime"] = now.ToString() };
     }
 
     // The catalogue object (picture-lesson item, quiz lesson, animation) with this id and a name.
