@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,6 +13,9 @@ public class HistoryItem : MonoBehaviour
     private Text txtDesc;
     [SerializeField]
     private Image itemIcon;
+
+    private HistoryVO _data;
+    private System.Action _deleteCallBack;
 
 
     /// <summary>
@@ -34,14 +38,27 @@ public class HistoryItem : MonoBehaviour
 
     }
 
-    public void InitData()
+    public void InitData(HistoryVO data, System.Action deleteCallBack)
     {
-
+        _data = data;
+        _deleteCallBack = deleteCallBack;
+        txtDesc.text = data.historyName + "  " + data.historyDesc;
+        // The icon is the picture already downloaded for its url, if any.
+        itemIcon.sprite = null;
+        foreach (List<ResourceData> list in ResourceManager.Instance.downLoadedContentDataList.Values)
+        {
+            ResourceData icon = list.Find(res => res.url == data.historyIcon && res.picture != null);
+            if (icon != null)
+            {
+                itemIcon.sprite = icon.picture;
+            }
+        }
     }
 
 
     private void OnBtnDeleteClick()
     {
-
+        UsersManager.Instance.historyList.Remove(_data);
+        _deleteCallBack();
     }
 }

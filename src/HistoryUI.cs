@@ -21,6 +21,7 @@ public class HistoryUI : MonoBehaviour
     private const int ITEM_COUNT = 8;
 
     private List<HistoryVO> _historyList;
+    private int _page;
 
     void Awake()
     {
@@ -30,10 +31,10 @@ public class HistoryUI : MonoBehaviour
         btnRight.onClick.AddListener(OnBtnRightClick);
     }
 
-    // Use this for initialization
-    void Start()
+    // The list is read each time the screen is shown, from its first page.
+    void OnEnable()
     {
-        // Data is loaded once in Start, not each time the screen is re-enabled.
+        _page = 0;
         InitData();
     }
 
@@ -46,15 +47,17 @@ public class HistoryUI : MonoBehaviour
     public void InitData()
     {
         _historyList = UsersManager.Instance.historyList;
-        // At most ITEM_COUNT (8) rows are shown, so historyItemList needs at least 8 entries. Rows
-        // past the history count are hidden.
+        // A page shows ITEM_COUNT (8) rows, so historyItemList needs at least 8 entries. Rows
+        // past the history count are hidden; a page emptied by deletes falls back to the last one.
+        _page = Math.Min(_page, (_historyList.Count - 1) / ITEM_COUNT);
         for (int i = 0; i < ITEM_COUNT; i++)
         {
-            if (i < _historyList.Count)
+            int index = _page * ITEM_COUNT + i;
+            if (index < _historyList.Count)
             {
-
+                historyItemList[i].InitData(_historyList[index], InitData);
             }
-            historyItemList[i].gameObject.SetActive(i < _historyList.Count);
+            historyItemList[i].gameObject.SetActive(index < _historyList.Count);
         }
     }
 
@@ -65,18 +68,26 @@ public class HistoryUI : MonoBehaviour
 
     private void OnBtnDeleteAllClick()
     {
-        // This clears the stored history. The rows on screen are not refreshed here.
         UsersManager.Instance.ClearAllHistory();
+        InitData();
     }
 
     private void OnBtnLeftClick()
     {
-
+        if (_page > 0)
+        {
+            _page--;
+            InitData();
+        }
     }
 
     private void OnBtnRightClick()
     {
-
+        if ((_page + 1) * ITEM_COUNT < _historyList.Count)
+        {
+            _page++;
+            InitData();
+        }
     }
 
 }

@@ -234,6 +234,7 @@ public class UsersManager
     {
         HistoryVO data = new HistoryVO();
         data.historyName = historyName;
+        data.historyIcon = historyIcon;
         data.historyDesc = System.DateTime.Now.ToShortTimeString();
         _historyList.Add(data);
     }

@@ -48,6 +48,7 @@ public class HistoryVO
 {
     public string historyName;
     public string historyDesc;
+    public string historyIcon;
 }
 
 /// <summary>

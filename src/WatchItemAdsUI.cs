@@ -154,11 +154,12 @@ public class WatchItemAdsUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears every item's selection, stops current video and audio, and starts preparing the
-    /// chosen video. Playback begins in OnPrepared.
+    /// Adds the chosen item to the history, clears every item's selection, stops current video
+    /// and audio, and starts preparing the chosen video. Playback begins in OnPrepared.
     /// </summary>
     public void ClickCallBack(ItemAdsData data)
     {
+        UsersManager.Instance.AddHistory(data.name, data.iconUrl);
         for (int i = 0; i < _itemList.Count; i++)
         {
             _itemList[i].ClearSelectedState();

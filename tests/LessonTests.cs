@@ -14,7 +14,7 @@ public class LessonTests
     static bool Locked(int i) => Items.GetChild(i).Find("lockedIcon").gameObject.activeSelf;
 
     // Clicks the i-th of same-named buttons under parent, as the host clicks one button.
-    static void ClickChild(string parent, int i)
+    internal static void ClickChild(string parent, int i)
     {
         Button b = App.Find(parent).transform.GetChild(i).GetComponent<Button>();
         Assert.True(b.gameObject.activeInHierarchy && b.interactable);

@@ -74,19 +74,28 @@ public class SettingsTests
         Assert.True(App.Active("PictureLiteracyUI(Clone)"));
     }
 
+    // Each chosen lesson video is an entry; the screen pages 8 rows at a time and follows deletes at once.
     [Fact]
-    public void HistoryShowsARowPerEntry()
+    public void HistoryListsChosenVideosPageByPage()
     {
+        static string Row(int i) => App.Text("list/Item" + i + "/txtDesc");
         App.Home();
-        UsersManager.Instance.AddHistory("我和家", "");
-        UsersManager.Instance.AddHistory("大自然", "");
-        App.Click("btnSetting");
-        App.PassGate();
+        LessonTests.OpenLesson(0); // its first video, 天空, is chosen on opening
+        for (int i = 0; i < 9; i++) LessonTests.ClickChild("scrollViewContainer", 1 - i % 2); // 山水, 天空, ...
+        App.Settings();
         App.Click("btnHistroy");
-        Assert.True(App.Active("HistoryUI(Clone)/list/Item1"));
-        Assert.False(App.Active("HistoryUI(Clone)/list/Item2"));
+        Assert.Matches(@"^天空  \d", Row(0));
+        Assert.Matches(@"^山水  \d", Row(1));
+        Assert.NotNull(App.Find("list/Item0/itemIcon").GetComponent<UnityEngine.UI.Image>().sprite);
+        App.Click("list/Item0/btnDelete");
+        Assert.StartsWith("山水", Row(0));
+        Assert.True(App.Active("list/Item7"));
+        for (int i = 0; i < 2; i++) App.Click("btnRight"); // the second page is the last
+        Assert.Equal((true, false), (App.Active("list/Item0"), App.Active("list/Item1")));
+        App.Click("btnLeft");
+        Assert.True(App.Active("list/Item7"));
         App.Click("btnDeleteAll");
-        Assert.Empty(UsersManager.Instance.historyList);
+        Assert.False(App.Active("list/Item0"));
         App.Click("HistoryUI(Clone)/btnBack");
         Assert.True(App.Active("SettingUI(Clone)"));
     }
