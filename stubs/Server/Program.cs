@@ -135,9 +135,8 @@ public class BackendServer
                 if (usedCodes.Contains(code)) return Code(2, "兑换码已被使用");
                 if (seed["codes"][code] is not JsonNode months) return Code(3, "兑换码无效");
                 usedCodes.Add(code);
-                var redeemed = seed["plans"].AsArray().FirstOrDefault(p => (int)p["months"] == (int)months);
-                if (redeemed != null) Grant(acc, redeemed, "0", now); // recorded as the membership order; nothing was paid
-                else Grant(acc, (int)months, now);
+                // Recorded as the membership order of the plan with those months; nothing was paid.
+                Grant(acc, seed["plans"].AsArray().First(p => (int)p["months"] == (int)months), "0", now);
                 return Code(0, "兑换成功，获得" + months + "个月会员");
             case "jifen/jifen_query":
                 return new JsonObject { ["jifen"] = acc?.Points ?? 0 };
