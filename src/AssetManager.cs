@@ -126,6 +126,12 @@ public class AssetManager
 		}
 		//加载assetbundle
 		LoadedAssetBundle loadedBundle = loadBundleInternal (bundleName);
+		//没有manifest时加载失败,回调null
+		if (loadedBundle == null) {
+			if (func != null)
+				func (null);
+			yield break;
+		}
 		UnityEngine.AssetBundle assetBundle = loadedBundle.m_AssetBundle;
 		
 		
@@ -235,6 +241,9 @@ public class AssetManager
 	{
 		AssetBundleManifest mainestFest = GetMainManifest ();
 		dependencedBundles.Clear ();
+		if (mainestFest == null) {
+			return;
+		}
 		string[] allAbNames = mainestFest.GetAllAssetBundles ();
 		for (int i = 0; i < allAbNames.Length; i++) {
 			string[] dependencies = mainestFest.GetDirectDependencies (allAbNames [i]);

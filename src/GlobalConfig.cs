@@ -207,13 +207,13 @@ public class GlobalConfig {
 	/// 根据其productId 和 itemAdsId返回图文识字Ads资料
 	/// </summary>
 	public ItemAdsData GetItemAdsDataWithId(string productId, string itemId) {
-		// itemId must be an integer string, because int.Parse throws otherwise. Example: "3"
-		// matches the item whose id is 3.
+		// itemId is an integer string. Example: "3" matches the item whose id is 3; a missing or
+		// non-numeric itemId matches no item.
 		for (int i = 0; i < _pictureLiteracyDataList.Count; i++) {
 			if (_pictureLiteracyDataList[i].id == productId) {
 				for (int j = 0; j < _pictureLiteracyDataList[i].itemList.Count; j++) {
 					var pictureAdsData = _pictureLiteracyDataList[i].itemList[j];
-					if (pictureAdsData.id == int.Parse(itemId)) {
+					if (int.TryParse(itemId, out int id) && pictureAdsData.id == id) {
 						return pictureAdsData;
 					}
 				}

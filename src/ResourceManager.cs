@@ -87,8 +87,9 @@ public class ResourceManager {
     /// 下载资源内容
     /// </summary>
     public void StartDownloadContent(string id) {
-        // id must already have been registered through AddDownLoadContentData.
-        var dataList = _downLoadedContentData[id];
+        // An id with no registered resources has nothing to download.
+        List<ResourceData> dataList;
+        _downLoadedContentData.TryGetValue(id, out dataList);
         if (dataList == null) {
             return;
         }
@@ -105,7 +106,10 @@ public class ResourceManager {
         // Returns the sum of per-resource progress, ranging from 0 to the count from
         // totalContentProgressById. Example: 2 of 3 done gives 2.0 of 3.
         var progress = 0f;
-        var dataList = _downLoadedContentData[id];
+        List<ResourceData> dataList;
+        if (!_downLoadedContentData.TryGetValue(id, out dataList)) {
+            return progress;
+        }
         float count = dataList.Count;
         for (int i = 0; i < dataList.Count; i++) {
             var resourceData = dataList[i];
@@ -118,7 +122,8 @@ public class ResourceManager {
     /// 总任务量
     /// </summary>
     public int totalContentProgressById(string id) {
-        return _downLoadedContentData[id].Count;
+        List<ResourceData> dataList;
+        return _downLoadedContentData.TryGetValue(id, out dataList) ? dataList.Count : 0;
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ internal class SOLTEBEX_Decrypt
         string AesIV = "0123456789ABCDEF";
 
 
-        RijndaelManaged rijndaelManaged = new RijndaelManaged();
+        using RijndaelManaged rijndaelManaged = new RijndaelManaged();
         // Key and IV are the UTF-8 bytes of the strings. The IV must encode to 16 bytes, and the
         // key to 16, 24 or 32 bytes.
         rijndaelManaged.Key = Encoding.UTF8.GetBytes(AesKey);
@@ -32,7 +32,7 @@ internal class SOLTEBEX_Decrypt
         rijndaelManaged.Mode = CipherMode.CBC;
         rijndaelManaged.Padding = PaddingMode.PKCS7;
 
-        ICryptoTransform cTransform = rijndaelManaged.CreateDecryptor();
+        using ICryptoTransform cTransform = rijndaelManaged.CreateDecryptor();
 
         byte[] resultArray = cTransform.TransformFinalBlock(data, 0, data.Length);
 

@@ -327,6 +327,7 @@ public class UsersManager
         string[] titles = new string[] { "normal", "bronze", "silver", "golden", "diamond" };
         float[] prices = new float[] { 12, 30, 50, 98, 388 };
         int[] vipTimes = new int[] {1, 3, 6, 12, 999 };
+        _vipInfoList.Clear();
         for(int i = 0; i < ids.Length; i++)
         {
             VipInfo info = new VipInfo();

@@ -110,14 +110,20 @@ public class CoreRulesTests
     {
         App.Start(server: false);
         string assets = Player.AssetsPath, dir = Directory.CreateTempSubdirectory().FullName + "/StreamingAssets/";
-        Directory.CreateDirectory(dir + "MainAssetBundle");
-        File.WriteAllText(dir + "MainAssetBundle/AssetBundleManifest.json", "{\"words/hello\": []}");
         Directory.CreateDirectory(dir + "words/hello");
         File.WriteAllText(dir + "words/hello/hello.txt", "你好");
         Player.AssetsPath = Path.GetDirectoryName(dir.TrimEnd('/'));
         try
         {
             UnityEngine.Object first = null, second = null;
+            bool failed = false;
+            // without a manifest a load calls back with nothing
+            AssetManager.Instance.RefreshUndependenceList();
+            AssetManager.Instance.startLoadAssetAsync<TextAsset>("words/hello.txt", a => failed = a == null);
+            App.Frames(1);
+            Assert.True(failed);
+            Directory.CreateDirectory(dir + "MainAssetBundle");
+            File.WriteAllText(dir + "MainAssetBundle/AssetBundleManifest.json", "{\"words/hello\": []}");
             AssetManager.Instance.startLoadAssetAsync<TextAsset>("words/hello.txt", a => first = a);
             App.Until(() => first != null, 5);
             Assert.Equal("你好", ((TextAsset)first).text);

@@ -52,6 +52,12 @@ public class LessonTests
         Assert.False(Video.isPlaying);
         App.Click("PopupCopybookPractice(Clone)/btnBack");
         Assert.True(Video.isPlaying);
+
+        // a lesson with nothing to download opens its list at once
+        var bare = PictureLiteracyData.CreateFromJSON("{\"id\":\"99\",\"itemList\":[{\"name\":\"x\",\"iconUrl\":\"\",\"videoUrl\":\"\",\"wordList\":[]}]}");
+        bare.InitResourceData();
+        UIManager.Instance.ShowPopupUI(PopupUI.PopupLoadingAsset).GetComponent<PopupLoadingAsset>().StartLoading(bare);
+        App.Until(() => Items.childCount == 1 && !App.Active("PopupLoadingAsset(Clone)"));
     }
 
     // Lesson 大自然: 天空, 山水 free; 火和木 3 yuan; 花草 VIP; 动物 5 yuan.
