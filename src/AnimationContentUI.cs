@@ -91,7 +91,7 @@ public class AnimationContentUI : MonoBehaviour
             progressBar.GetComponent<RectTransform>().sizeDelta = progressSize;
 
             // At the last frame progress updates stop until another video is prepared.
-            if (playTime >= totalTime)
+            if (playTime >= totalTime - 1)
             {
                 m_isPlaying = false;
             }

@@ -83,6 +83,7 @@ public class DrawLine : MonoBehaviour
             Transform childTrans = gameObject.transform.GetChild(i);
             if (childTrans != null)
             {
+                Destroy(childTrans.GetComponent<LineRenderer>().material);
                 Destroy(childTrans.gameObject);
             }
         }
@@ -96,6 +97,7 @@ public class DrawLine : MonoBehaviour
             Transform childTrans = gameObject.transform.GetChild(lastIndex);
             if (childTrans != null)
             {
+                Destroy(childTrans.GetComponent<LineRenderer>().material);
                 Destroy(childTrans.gameObject);
             }
         }

@@ -87,11 +87,11 @@ public class LiteracyContentUI : MonoBehaviour
         //当视频正在播放时，检查是否播放完成
         if (_isPlayingVideo && videoPlayer.frameCount > 0)
         {
-            // The end is detected by comparing frame with frameCount. frameCount stays 0 until the
+            // The end is detected at the last frame, frameCount - 1. frameCount stays 0 until the
             // video is prepared, so the check is skipped until then.
             long frame = videoPlayer.frame;
             long frameCount = (long)videoPlayer.frameCount;
-            if (frame >= frameCount)
+            if (frame >= frameCount - 1)
             {
                 Debug.Log("video play end");
                 videoPlayer.Pause();

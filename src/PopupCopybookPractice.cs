@@ -98,7 +98,7 @@ public class PopupCopybookPractice : MonoBehaviour
         {
             long curFrame = wordVideoPlayer.frame;
             long frameCount = (long)wordVideoPlayer.frameCount;
-            if (curFrame >= frameCount)
+            if (curFrame >= frameCount - 1)
             {
                 _isPlayingVideo = false;
                 videoObject.SetActive(false);

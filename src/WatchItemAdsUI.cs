@@ -136,7 +136,8 @@ public class WatchItemAdsUI : MonoBehaviour
         _itemList[_currentIndex].OnSelected();
         btnLeft.interactable = false;
         btnRight.interactable = true;
-        // Starts the hint-hand tween, which reschedules itself on every completion.
+        // Restarts the hint-hand tween, which reschedules itself on every completion.
+        handImage.transform.DOKill();
         HandLoopMove();
         if (selectedItemAdsData != null)
         {
@@ -338,6 +339,10 @@ public class WatchItemAdsUI : MonoBehaviour
         {
             GameObject obj = UIManager.Instance.ShowPopupUI(PopupUI.PopupCopybookPractice);
             obj.GetComponent<PopupCopybookPractice>().InitData(copybookPracticeData, wordData, null);
+        }
+        else
+        {
+            OnContinuePlayVideo();
         }
     }
 

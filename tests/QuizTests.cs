@@ -31,6 +31,8 @@ public class QuizTests
             AnswerData answer = null;
             App.Until(() => (answer = data.answerDataList.Except(asked).FirstOrDefault(a => a.pictureData.picture == tips.sprite)) != null);
             asked.Add(answer);
+            if (q == 0) // unanswered, the question video plays to its end and the explanation follows
+                App.Until(() => answer.smAudioData.audioSource.isPlaying, 20);
             App.Click("Word_3");
             Assert.True(Enabled("Word_3") && Enabled("Word_" + answer.correct));
             App.Click("Word_" + answer.correct);

@@ -32,7 +32,7 @@ namespace DG.Tweening
 
     public class Tween
     {
-        readonly Transform target;
+        internal readonly Transform target;
         readonly Func<Vector3> get;
         readonly Action<Vector3> set;
         readonly float duration;
@@ -91,6 +91,8 @@ namespace DG.Tweening
     {
         public static Tween DOLocalMove(this Transform t, Vector3 to, float duration) => new Tween(t, () => t.localPosition, v => t.localPosition = v, to, duration);
         public static Tween DOScale(this Transform t, Vector3 to, float duration) => new Tween(t, () => t.localScale, v => t.localScale = v, to, duration);
+        // Stops the transform's tweens where they are, without calling back.
+        public static int DOKill(this Transform t) => DOTween.running.RemoveAll(w => w.target == t);
         public static Tween DOLocalRotate(this Transform t, Vector3 to, float duration, RotateMode mode = RotateMode.Fast) => new Tween(t, () => t.localEulerAngles, v => t.localEulerAngles = v, to, duration, true);
     }
 }

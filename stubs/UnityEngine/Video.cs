@@ -33,7 +33,7 @@ namespace UnityEngine.Video
         }
 
         public bool isPrepared => prepared;
-        public bool isPlaying => playing && prepared && (isLooping || frame < Frames);
+        public bool isPlaying => playing && prepared && (isLooping || Position < Frames);
         public ulong frameCount => prepared ? (ulong)Frames : 0;
         public Texture texture => prepared ? frameTexture ??= new Texture2D(640, 360) : null;
 
@@ -42,8 +42,7 @@ namespace UnityEngine.Video
             get
             {
                 if (!playing || !prepared) return startFrame;
-                long f = startFrame + (long)((Time.realtimeSinceStartup - startedAt) * Fps + 0.001f);
-                return isLooping ? f % Frames : Math.Min(f, Frames);
+                return isLooping ? Position % Frames : Math.Min(Position, Frames - 1);
             }
             set
             {
@@ -51,6 +50,8 @@ namespace UnityEngine.Video
                 startedAt = Time.realtimeSinceStartup;
             }
         }
+
+        long Position => startFrame + (long)((Time.realtimeSinceStartup - startedAt) * Fps + 0.001f);
 
         public double time
         {
@@ -77,7 +78,7 @@ namespace UnityEngine.Video
         {
             if (isPlaying) return;
             long f = frame;
-            frame = f >= Frames ? 0 : f;
+            frame = f >= Frames - 1 ? 0 : f;
             playing = true;
             if (!prepared) Prepare();
         }
