@@ -45,10 +45,10 @@ public class MainUI : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Each enable calls LoopScale again. If an earlier loop is still running, a second chain runs
-    /// on the same transform.
+    /// Each enable stops an earlier loop still running and calls LoopScale again.
     /// </summary>
     private void OnEnable() {
+        btnLearn.transform.DOKill();
         LoopScale();
         // The ad popup shows only when both the image and link URLs are non-empty.
         if (!string.IsNullOrEmpty(GlobalConfig.Instance.adsImageUrl) && !string.IsNullOrEmpty(GlobalConfig.Instance.adsLinkUrl)) {

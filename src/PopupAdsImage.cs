@@ -50,8 +50,8 @@ public class PopupAdsImage : MonoBehaviour
         {
             adsImage.sprite = adsSprite;
         }
-        // Each enable starts a new tween chain, and the chain restarts itself from every
-        // OnComplete, so it runs on until the tween is killed.
+        // Each enable restarts the tween chain, which restarts itself from every OnComplete.
+        this.adsImage.transform.DOKill();
         LoopMove();
     }
 
@@ -88,6 +88,12 @@ public class PopupAdsImage : MonoBehaviour
     {
         WWW www = new WWW(url);
         yield return www;
+        // A failed download caches nothing, so the next opening tries again.
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            www.Dispose();
+            yield break;
+        }
 
         Texture2D tex2d = www.texture;
         // Pivot (0, 0) puts the sprite origin at its bottom-left corner; the rect covers the whole

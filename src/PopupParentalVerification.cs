@@ -92,11 +92,11 @@ public class PopupParentalVerification : MonoBehaviour
         txtAnswer.text = string.Empty;
         for (int i = 0; i < btnAnswerList.Length; i++)
         {
-            // Distractors are 1 to 99. The duplicate check reads the texts already on the buttons,
-            // so every button text must parse as an integer, and there must be fewer than 99
-            // buttons or the retry loop cannot end.
+            // Distractors are 1 to 99 and never the answer. The duplicate check reads the texts
+            // already on the buttons, so every button text must parse as an integer, and there must
+            // be fewer than 98 buttons or the retry loop cannot end.
             int cAnswer = Random.Range(1,100);
-            while (CheckHasDuplicate(cAnswer))
+            while (CheckHasDuplicate(cAnswer) || cAnswer == answer)
             {
                 cAnswer = Random.Range(1,100);
             }

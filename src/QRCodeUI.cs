@@ -39,6 +39,7 @@ public class QRCodeUI : MonoBehaviour {
     }
 
     void OnEnable() {
+        qrScanImage.transform.DOKill();
         ScanLoopMove();
     }
 
@@ -103,7 +104,8 @@ public class QRCodeUI : MonoBehaviour {
     }
 
     /// <summary>
-    /// Stops the camera, cancels every Invoke on this component, and returns to the main menu.
+    /// Stops and releases the camera, cancels every Invoke on this component, and returns to the
+    /// main menu.
     /// Every exit path uses this.
     /// </summary>
     private void OnClose() {
@@ -111,6 +113,7 @@ public class QRCodeUI : MonoBehaviour {
         m_StartTime = 0;
         if (m_webCameraTexture != null) {
             m_webCameraTexture.Stop();
+            Destroy(m_webCameraTexture);
         }
         m_cameraTexture.texture = null;
         CancelInvoke();

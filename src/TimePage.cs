@@ -61,11 +61,11 @@ public class TimePage : MonoBehaviour
                 break;
         }
 
-        // Typed minutes override the preset, e.g. "25" gives 1500 seconds. int.Parse throws on
-        // non-numeric text, and the page then stays open.
-        if (inputText.text != string.Empty)
+        // Typed minutes override the preset, e.g. "25" gives 1500 seconds. Non-numeric text
+        // leaves the preset.
+        if (int.TryParse(inputText.text, out int minutes))
         {
-            time = int.Parse(inputText.text) * 60;
+            time = minutes * 60;
         }
 
         if (timeSet != time)

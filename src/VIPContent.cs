@@ -76,6 +76,12 @@ public class VIPContent : MonoBehaviour
     {
         WWW www = new WWW(url);
         yield return www;
+        // A failed download caches nothing, so the next SetUserInfo tries again.
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            www.Dispose();
+            yield break;
+        }
         Texture2D tex2d = www.texture;
         // Pivot (0,0) is the bottom-left corner. The sprite covers the whole downloaded texture.
         headIcon = Sprite.Create(tex2d, new Rect(0, 0, tex2d.width, tex2d.height), new Vector2(0, 0));

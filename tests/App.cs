@@ -91,13 +91,20 @@ static class App
         return new[] { "btn_0", "btn_1", "btn_2" }.First(b => Text(b + "/Text") == product == right);
     }
 
-    // Answers the open gate rightly until settings show (a distractor may show the product too).
-    public static void PassGate() => Until(() =>
+    // How many running tweens move t (the DOTween stand-in keeps them in one list).
+    public static int Tweens(Transform t)
     {
-        if (Active("PopupParentalVerification(Clone)")) Click(Answer(true));
-        Frames(20);
-        return Active("SettingUI(Clone)");
-    });
+        FieldInfo target = typeof(DG.Tweening.Tween).GetField("target", BindingFlags.NonPublic | BindingFlags.Instance);
+        var running = (IEnumerable)typeof(DG.Tweening.DOTween).GetField("running", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        return running.Cast<object>().Count(w => target.GetValue(w) == (object)t);
+    }
+
+    // Answers the open gate rightly and waits for settings.
+    public static void PassGate()
+    {
+        Click(Answer(true));
+        Until(() => Active("SettingUI(Clone)"));
+    }
 
     // The settings screen from the home, through the parental gate.
     public static void Settings()

@@ -60,6 +60,12 @@ public class MenuTests
         Assert.False(App.Active("QRCodeUI(Clone)"));
         Assert.True(App.Active("MainUI(Clone)"));
         Assert.False(App.Active("PopupMessage(Clone)"));
+        for (int i = 0; i < 2; i++) // each opening keeps one moving tween on the scan bar
+        {
+            App.Click("btnQRCode");
+            Assert.Equal(1, App.Tweens(App.Find("qrScanImage").transform));
+            App.Click("QRCodeUI(Clone)/btnClose");
+        }
     }
 
     [Fact]
@@ -75,6 +81,13 @@ public class MenuTests
         Console.SetOut(stdout);
         Assert.Contains("OpenURL " + GlobalConfig.Instance.adsLinkUrl, output.ToString());
         Assert.False(App.Active("PopupAdsImage(Clone)"));
+        for (int i = 0; i < 2; i++) // each opening keeps one bobbing tween on the picture
+        {
+            UIManager.Instance.ShowPopupUI(PopupUI.PopupAdsImage);
+            App.Frames(3);
+            Assert.Equal(1, App.Tweens(App.Find("adsImage").transform));
+            App.Click("PopupAdsImage(Clone)/btnClose");
+        }
 
         App.Click("btnLearn");
         App.Click("PopupGoToLearn(Clone)/btnLearn");

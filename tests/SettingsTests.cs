@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
 
@@ -35,6 +36,12 @@ public class SettingsTests
         Assert.Equal("", App.Text("txtAnswer"));
         Assert.True(App.Active("PopupParentalVerification(Clone)"));
         Assert.False(App.Active("SettingUI(Clone)"));
+        for (int i = 0; i < 600; i++) // only the answer's button shows the product
+        {
+            string product = App.Text(App.Answer(true) + "/Text");
+            Assert.Single(new[] { "btn_0", "btn_1", "btn_2" }, b => App.Text(b + "/Text") == product);
+            App.Find(App.Answer(false)).GetComponent<Button>().onClick.Invoke();
+        }
         App.PassGate();
         Assert.False(App.Active("PopupParentalVerification(Clone)"));
         Assert.False(PopupParentalVerification.needShowSettingUI);
