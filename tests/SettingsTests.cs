@@ -93,7 +93,7 @@ public class SettingsTests
         App.Click("btnHistroy");
         Assert.Matches(@"^天空  \d", Row(0));
         Assert.Matches(@"^山水  \d", Row(1));
-        Assert.NotNull(App.Find("list/Item0/itemIcon").GetComponent<UnityEngine.UI.Image>().sprite);
+        Assert.NotNull(App.Find("list/Item0/itemIcon").GetComponent<Image>().sprite);
         App.Click("list/Item0/btnDelete");
         Assert.StartsWith("山水", Row(0));
         Assert.True(App.Active("list/Item7"));
