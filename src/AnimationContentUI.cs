@@ -193,7 +193,7 @@ public class AnimationContentUI : MonoBehaviour
 
 
     /// <summary>
-    /// itemの単击事件.
+    /// item的单击事件.
     /// </summary>
     /// <param name="arg"></param>
     private void OnItemClickEvent(BaseObject arg = null)

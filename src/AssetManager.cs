@@ -239,14 +239,14 @@ public class AssetManager
 
 	public void RefreshUndependenceList ()
 	{
-		AssetBundleManifest mainestFest = GetMainManifest ();
+		AssetBundleManifest mainManifest = GetMainManifest ();
 		dependencedBundles.Clear ();
-		if (mainestFest == null) {
+		if (mainManifest == null) {
 			return;
 		}
-		string[] allAbNames = mainestFest.GetAllAssetBundles ();
+		string[] allAbNames = mainManifest.GetAllAssetBundles ();
 		for (int i = 0; i < allAbNames.Length; i++) {
-			string[] dependencies = mainestFest.GetDirectDependencies (allAbNames [i]);
+			string[] dependencies = mainManifest.GetDirectDependencies (allAbNames [i]);
 			for (int j = 0; j < dependencies.Length; j++) {
 				dependencedBundles.Add (dependencies [j]);
 			}

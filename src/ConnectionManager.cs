@@ -115,11 +115,11 @@ public class ConnectionManager
     public void InitServerConfig()
     {
         string path = Application.dataPath  + "../Json/config.json";
-        GlobalBehaviour.Instance.StartCoroutine(OnLoadConfigCompelete());
+        GlobalBehaviour.Instance.StartCoroutine(OnLoadConfigComplete());
     }
 
 
-    IEnumerator OnLoadConfigCompelete()
+    IEnumerator OnLoadConfigComplete()
     {
         string path = Application.streamingAssetsPath + "/config.json";
         WWW www = new WWW(path);

@@ -183,9 +183,9 @@ public class CopybookPracticeUI : MonoBehaviour
     private void OnBtnWordClick(GameObject go)
     {
         // Splitting "Item7" on the letters I, t, e and m gives five parts, and the last part is
-        // "7". So slip[4] is the index within the page, even for two digits such as "Item12".
-        string[] slip = go.name.Split(new char[4] { 'I', 't', 'e', 'm' });
-        _clickIndex = int.Parse(slip[4]);
+        // "7". So parts[4] is the index within the page, even for two digits such as "Item12".
+        string[] parts = go.name.Split(new char[4] { 'I', 't', 'e', 'm' });
+        _clickIndex = int.Parse(parts[4]);
         _clickData = _currentItemDataList[_clickIndex];
         //判断是否已经购买
         ItemAdsData itemAds = GlobalConfig.Instance.GetItemAdsData(_clickData.name);

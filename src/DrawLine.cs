@@ -21,10 +21,10 @@ public class DrawLine : MonoBehaviour
         if (_canWrite)
         {
             // 15 is the distance from the camera at which stroke points are placed.
-            Vector3 mousPos = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 15));
+            Vector3 mousePos = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 15));
             // Only points within ±4.3 world units on x and y count. A press outside this square
             // starts no line.
-            if (mousPos.x >= -distance && mousPos.x <= distance && mousPos.y >= -distance && mousPos.y <= distance)
+            if (mousePos.x >= -distance && mousePos.x <= distance && mousePos.y >= -distance && mousePos.y <= distance)
             {
                 if (Input.GetMouseButtonDown(0))
                 {
@@ -42,7 +42,7 @@ public class DrawLine : MonoBehaviour
                 {
                     index++;
                     line.positionCount = index;
-                    line.SetPosition(index - 1, mousPos);
+                    line.SetPosition(index - 1, mousePos);
                 }
             }
         }

@@ -241,8 +241,8 @@ public class LiteracyContentUI : MonoBehaviour
             return;
         // Word buttons are named like "Word_2", and the number after the underscore is compared
         // with the answer's correct index.
-        string[] slip = go.name.Split(new char[1] { '_' });
-        int wordIndex = int.Parse(slip[1]);
+        string[] parts = go.name.Split(new char[1] { '_' });
+        int wordIndex = int.Parse(parts[1]);
         if (wordIndex == _currentAnswerData.correct)
         {
             PlayCorrectAnimation();
@@ -358,10 +358,10 @@ public class LiteracyContentUI : MonoBehaviour
         if (blackTexture == null)
         {
             // The 1248x794 black texture is filled pixel by pixel once and cached for reuse.
-            int weight = 1248;
+            int width = 1248;
             int height = 794;
-            blackTexture = new Texture2D(weight, height);
-            for (int x = 0; x < weight; x++)
+            blackTexture = new Texture2D(width, height);
+            for (int x = 0; x < width; x++)
             {
                 for (int y = 0; y < height; y++)
                 {

@@ -117,8 +117,8 @@ public class LoadingUI : MonoBehaviour {
     }
 
     public void OnBtnRuleClick(int type) {
-        var temp = UIManager.Instance.ShowPopupUI(PopupUI.PopupUserRuleUI);
-        temp.GetComponent<PopupUserRuleUI>().Init(type);
+        var rulePopup = UIManager.Instance.ShowPopupUI(PopupUI.PopupUserRuleUI);
+        rulePopup.GetComponent<PopupUserRuleUI>().Init(type);
     }
 
     private void OnBtnAcceptClick() {

@@ -115,7 +115,7 @@ public class MainUI : MonoBehaviour {
     private void OnBtnQRCodeClick() {
         UIManager.Instance.ShowUI(UIMenu.QRCodeUI);
         // Show the UI first so the scanner object is active when StartScanning runs.
-        var query = UIManager.Instance.GetUI(UIMenu.QRCodeUI).GetComponent<QRCodeUI>();
-        query.StartScanning();
+        var qrCodeUI = UIManager.Instance.GetUI(UIMenu.QRCodeUI).GetComponent<QRCodeUI>();
+        qrCodeUI.StartScanning();
     }
 }

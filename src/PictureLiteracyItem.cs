@@ -42,7 +42,7 @@ public class PictureLiteracyItem : MonoBehaviour {
     }
 
     private void OnBtnItemClick() {
-        var tempPopup = UIManager.Instance.ShowPopupUI(PopupUI.PopupLoadingAsset);
-        tempPopup.GetComponent<PopupLoadingAsset>().StartLoading(_itemData, m_currentIndex, null);
+        var loadingPopup = UIManager.Instance.ShowPopupUI(PopupUI.PopupLoadingAsset);
+        loadingPopup.GetComponent<PopupLoadingAsset>().StartLoading(_itemData, m_currentIndex, null);
     }
 }

@@ -57,10 +57,10 @@ public class PictureLiteracyUI : MonoBehaviour {
         }
         for (int i = 0; i < list.Count; i++) {
             var item = Object.Instantiate(itemRes, container);
-            var query = item.GetComponent<PictureLiteracyItem>();
+            var pictureItem = item.GetComponent<PictureLiteracyItem>();
             // The index passed is the card's position in the config list.
-            query.Init(list[i], i);
-            _itemList.Add(query);
+            pictureItem.Init(list[i], i);
+            _itemList.Add(pictureItem);
         }
     }
 

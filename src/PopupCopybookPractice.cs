@@ -211,13 +211,13 @@ public class PopupCopybookPractice : MonoBehaviour
         correctPicSequence.gameObject.SetActive(true);
         correctPicSequence.StartPlayAnimation();
 
-        Audio[] _audioArr = new Audio[]
+        Audio[] audioArr = new Audio[]
         {
             Audio.Yougood1,
             Audio.Yougood2,
             Audio.Clever
         };
-        AudioManager.Instance.PlayRandomAudio(_audioArr, false, OnPlayAudioEndEvent);
+        AudioManager.Instance.PlayRandomAudio(audioArr, false, OnPlayAudioEndEvent);
     }
 
     private void OnPlayAudioEndEvent()
@@ -278,10 +278,10 @@ public class PopupCopybookPractice : MonoBehaviour
         //获取父物体缩放倍数
         float scaleFactor = Screen.width / cs.referenceResolution.x;
         //截取区域
-        float reaX = tWorldPos.x - rect.sizeDelta.x * rect.pivot.x * scaleFactor;
-        float reaY = tWorldPos.y - rect.sizeDelta.y * rect.pivot.y * scaleFactor;
+        float areaX = tWorldPos.x - rect.sizeDelta.x * rect.pivot.x * scaleFactor;
+        float areaY = tWorldPos.y - rect.sizeDelta.y * rect.pivot.y * scaleFactor;
 
-        m_TargetRect = new Rect(reaX, reaY, rect.sizeDelta.x * scaleFactor, rect.sizeDelta.y * scaleFactor);
+        m_TargetRect = new Rect(areaX, areaY, rect.sizeDelta.x * scaleFactor, rect.sizeDelta.y * scaleFactor);
 
         StartCoroutine(UploadPNG());
     }

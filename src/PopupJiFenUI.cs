@@ -41,12 +41,12 @@ public class PopupJiFenUI : MonoBehaviour
 
     private void PlayRandomAudio()
     {
-        Audio[] _tenHighArr;
+        Audio[] audioArr;
         // Both branches currently hold the same three sounds, so the point total does not change
         // what is heard.
         if (UsersManager.Instance.point < 100)
         {
-            _tenHighArr = new Audio[]
+            audioArr = new Audio[]
             {
                 Audio.Plusstar1,
                 Audio.Plusstar2,
@@ -55,7 +55,7 @@ public class PopupJiFenUI : MonoBehaviour
         }
         else
         {
-            _tenHighArr = new Audio[]
+            audioArr = new Audio[]
             {
                 Audio.Plusstar1,
                 Audio.Plusstar2,
@@ -63,7 +63,7 @@ public class PopupJiFenUI : MonoBehaviour
             };
         }
         
-        AudioManager.Instance.PlayRandomAudio(_tenHighArr, false);
+        AudioManager.Instance.PlayRandomAudio(audioArr, false);
     }
 
     // Update is called once per frame

@@ -130,7 +130,7 @@ public class PopupSubmitAddress : MonoBehaviour
         string[] paramKeys = new string[] { "openid","product","jifen","sjr","tel","add"};
         // Product and points are sent as the fixed values "1" and "100".
         string[] paramValues = new string[] { openid,"1", "100", txtName.text, txtPhone.text, txtAddress.text };
-        ConnectionManager.Instance.SendParamsHttpRequest(Protocol.SUMBIT_ADDRESS, paramKeys, paramValues, OnGetSubmitResponse);
+        ConnectionManager.Instance.SendParamsHttpRequest(Protocol.SUBMIT_ADDRESS, paramKeys, paramValues, OnGetSubmitResponse);
         
         // Disabled until the response arrives to prevent duplicate submissions; it is re-enabled
         // only on failure, so after success it stays off until the next opening.

@@ -13,5 +13,5 @@ public class Protocol
 	public static string REDEEM_CODE = "index.php/index/jifen/jifen_duihuanma"; //兑换码验证
 	public static string QUERY_POINT = "index.php/index/jifen/jifen_query"; //积分查询
 	public static string SAVE_POINT = "index.php/index/jifen/jifen_save"; //积分修改
-	public static string SUMBIT_ADDRESS = "index.php/index/jifen/jifen_duihuan"; //兑换申请
+	public static string SUBMIT_ADDRESS = "index.php/index/jifen/jifen_duihuan"; //兑换申请
 }

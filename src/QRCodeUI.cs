@@ -22,9 +22,9 @@ public class QRCodeUI : MonoBehaviour {
 
     private WebCamTexture m_webCameraTexture;
 	//二维码解析
-	private BarcodeReader m_barcodeRender = new BarcodeReader();
+	private BarcodeReader m_barcodeReader = new BarcodeReader();
 	//是否正在扫描二维码
-	private bool m_IsScaning = false;
+	private bool m_IsScanning = false;
     //开始的时间
     private float m_StartTime;
     private bool _isScanMoveEnd;
@@ -45,7 +45,7 @@ public class QRCodeUI : MonoBehaviour {
 
     void Update () {
 		//计时
-        if (m_IsScaning && m_StartTime > 0 && Time.realtimeSinceStartup - m_StartTime >= 20) {
+        if (m_IsScanning && m_StartTime > 0 && Time.realtimeSinceStartup - m_StartTime >= 20) {
             OnClose();
         }
 	}
@@ -81,7 +81,7 @@ public class QRCodeUI : MonoBehaviour {
         //开启定时器
         InvokeRepeating("ScanQRCode", 1.0f, 1.0f);
         m_StartTime = Time.realtimeSinceStartup;
-        m_IsScaning = true;
+        m_IsScanning = true;
     }
 
     private void ScanQRCode() {
@@ -89,7 +89,7 @@ public class QRCodeUI : MonoBehaviour {
         Color32[] colors = m_webCameraTexture.GetPixels32();
         // Pass the texture's actual width and height, not the requested size, so the pixel array
         // lines up.
-        Result result = m_barcodeRender.Decode(colors, m_webCameraTexture.width, m_webCameraTexture.height);
+        Result result = m_barcodeReader.Decode(colors, m_webCameraTexture.width, m_webCameraTexture.height);
         if (result != null) {
             // Close first so the camera and the repeating decode stop before the result is handed
             // on.
@@ -109,7 +109,7 @@ public class QRCodeUI : MonoBehaviour {
     /// Every exit path uses this.
     /// </summary>
     private void OnClose() {
-        m_IsScaning = false;
+        m_IsScanning = false;
         m_StartTime = 0;
         if (m_webCameraTexture != null) {
             m_webCameraTexture.Stop();

@@ -218,8 +218,8 @@ public class ResourceManager {
 
         if (www.isDone && www.error == null) {
             if (data.type == ResourceType.Picture) {
-                Texture2D master = www.texture;
-                data.picture = Sprite.Create(master, new Rect(0, 0, master.width, master.height), new Vector2(.5f, .5f));
+                Texture2D texture = www.texture;
+                data.picture = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f));
             }
             else if (data.type == ResourceType.Audio) {
                 // Decoded as a streamed MPEG clip.

@@ -111,9 +111,9 @@ public class SDKManager : MonoBehaviour
         Debug.Log("LoginCallBackGetAcToken json received");
         JSONNode obj = JSON.Parse(json);
         string openId = (string)obj["openid"];
-        string acessToken = (string)obj["access_token"];
+        string accessToken = (string)obj["access_token"];
         m_openId = openId;
-        m_token = acessToken;
+        m_token = accessToken;
 
         SendGetUserInfoRequest(m_openId, m_token);
     }
@@ -188,9 +188,9 @@ public class SDKManager : MonoBehaviour
     /// </summary>
     public void SendGetUserInfoRequest(string openId, string token = "")
     {
-        string[] _keys = new string[] { "openid", "token" };
-        string[] _values = new string[] { openId, token };
-        ConnectionManager.Instance.SendParamsHttpRequest(Protocol.GET_USERINFO, _keys, _values, OnGetUserInfoResp);
+        string[] keys = new string[] { "openid", "token" };
+        string[] values = new string[] { openId, token };
+        ConnectionManager.Instance.SendParamsHttpRequest(Protocol.GET_USERINFO, keys, values, OnGetUserInfoResp);
     }
 
     private void OnGetUserInfoResp(JSONNode req, JSONNode resp)
@@ -355,14 +355,14 @@ public class SDKManager : MonoBehaviour
             total_fee.ToString(), spbill_create_ip, time_start, time_expire, goods_tag, notify_url, trade_type,
             limit_pay, receipt);
 
-        string[] _keys = new string[] { "appid", "mch_id", "device_info", "nonce_str", "sign", "sign_type", "body","detail", "attach", 
+        string[] keys = new string[] { "appid", "mch_id", "device_info", "nonce_str", "sign", "sign_type", "body","detail", "attach", 
             "out_trade_no", "fee_type", "total_fee", "spbill_create_ip", "time_start", "time_expire", "goods_tag", 
             "notify_url", "trade_type", "limit_pay", "receipt" };
 
-        string[] _values = new string[] { appid, mch_id, device_info, nonce_str, sign, sign_type, body, attach, out_trade_no,
+        string[] values = new string[] { appid, mch_id, device_info, nonce_str, sign, sign_type, body, attach, out_trade_no,
                                             time_begin, fee_type, total_fee.ToString(), spbill_create_ip, time_start2, time_expire2, goods_tag, notify_url,
                                             trade_type, limit_pay, receipt};
-        ConnectionManager.Instance.SendParamsHttpRequest(Protocol.PRE_PAY, _keys, _values, OnGetPrePayCallBackResp);
+        ConnectionManager.Instance.SendParamsHttpRequest(Protocol.PRE_PAY, keys, values, OnGetPrePayCallBackResp);
     }
 
     /// <summary>
@@ -404,13 +404,13 @@ public class SDKManager : MonoBehaviour
     /// </summary>
     public void SendPayItemSuccessRequest(string o_num, string o_product, string o_price, string o_userid, string o_otherorder, string o_begintime, string o_endtime, string o_time)
     {
-        string[] _keys = new string[] { "o_num", "o_product", "o_price", "o_userid", "o_otherorder", "o_begintime", "o_endtime", "o_time" };
-        string[] _values = new string[] { o_num, o_product, o_price, o_userid, o_otherorder, o_begintime, o_endtime, o_time };
-        for (int i = 0; i < _keys.Length; i++)
+        string[] keys = new string[] { "o_num", "o_product", "o_price", "o_userid", "o_otherorder", "o_begintime", "o_endtime", "o_time" };
+        string[] values = new string[] { o_num, o_product, o_price, o_userid, o_otherorder, o_begintime, o_endtime, o_time };
+        for (int i = 0; i < keys.Length; i++)
         {
-            DebugUI.instance.LogMessage(_keys[i] + " :: " + _values[i]);
+            DebugUI.instance.LogMessage(keys[i] + " :: " + values[i]);
         }
-        ConnectionManager.Instance.SendParamsHttpRequest(Protocol.PAY_SUCCESS, _keys, _values, OnGetPayItemSuccessResp);
+        ConnectionManager.Instance.SendParamsHttpRequest(Protocol.PAY_SUCCESS, keys, values, OnGetPayItemSuccessResp);
     }
 
     private void OnGetPayItemSuccessResp(JSONNode req, JSONNode resp)

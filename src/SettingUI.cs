@@ -88,7 +88,7 @@ public class SettingUI : MonoBehaviour {
         btnExchange.onClick.AddListener(OnBtnExchangeClick);
         btnTime.onClick.AddListener(OnBtnTimeClick);
         btnDownLoad.onClick.AddListener(OnBtnDownLoadClick);
-        btnHistroy.onClick.AddListener(OnBtnHistroyClick);
+        btnHistroy.onClick.AddListener(OnBtnHistoryClick);
         btnLike.onClick.AddListener(OnBtnLikeClick);
         btnShare.onClick.AddListener(OnBtnShareClick);
         btnSuggest.onClick.AddListener(OnBtnSuggestClick);
@@ -182,7 +182,7 @@ public class SettingUI : MonoBehaviour {
         UIManager.Instance.ShowPopupUI(PopupUI.PopupOrderListUI);
     }
 
-    private void OnBtnHistroyClick() {
+    private void OnBtnHistoryClick() {
         UIManager.Instance.ShowUI(UIMenu.HistoryUI);
     }
 

@@ -49,7 +49,7 @@ public class EventManager
 	/*
 		 * 向指定signal发送消息，并且携带参数arg
 		 */
-	public static void SendEvent (EventSignal signal, BaseObject arg = null, bool needGameObjectActice = false)
+	public static void SendEvent (EventSignal signal, BaseObject arg = null, bool needGameObjectActive = false)
 	{
 
 		if (_eventListener.ContainsKey (signal)) {
@@ -57,8 +57,8 @@ public class EventManager
 			foreach (KeyValuePair<int, EventFunc> item in dic) {
 				if (item.Value != null) {
 					var obj = item.Value.Target as MonoBehaviour;
-					if (needGameObjectActice) {
-						obj.gameObject.SetActive (needGameObjectActice);	
+					if (needGameObjectActive) {
+						obj.gameObject.SetActive (needGameObjectActive);	
 					}
 					if (obj.gameObject.activeSelf) {
 						item.Value (arg);

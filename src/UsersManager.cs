@@ -97,9 +97,9 @@ public class UsersManager
                 cpids = cpids.Substring(0, cpids.Length - 1);
                 points = points.Substring(0, points.Length - 1);
 
-                string[] _keys = new string[] { "openid", "cpid", "jifen" };
-                string[] _values = new string[] { _userVo.openid, cpids, points };
-                ConnectionManager.Instance.SendParamsHttpRequest(Protocol.SAVE_POINT, _keys, _values,
+                string[] keys = new string[] { "openid", "cpid", "jifen" };
+                string[] values = new string[] { _userVo.openid, cpids, points };
+                ConnectionManager.Instance.SendParamsHttpRequest(Protocol.SAVE_POINT, keys, values,
                     (JSONNode req, JSONNode resp) =>
                     {
                         if (resp == null) { return; }
@@ -119,9 +119,9 @@ public class UsersManager
         if (_isUserInfoLoaded)
         {
 
-            string[] _keys = new string[] { "openid" };
-            string[] _values = new string[] { _userVo.openid };
-            ConnectionManager.Instance.SendParamsHttpRequest(Protocol.QUERY_POINT, _keys, _values,
+            string[] keys = new string[] { "openid" };
+            string[] values = new string[] { _userVo.openid };
+            ConnectionManager.Instance.SendParamsHttpRequest(Protocol.QUERY_POINT, keys, values,
                 (JSONNode req, JSONNode resp) =>
                 {
                     if (resp == null) { return; }
@@ -145,12 +145,12 @@ public class UsersManager
             UIManager.Instance.ShowPopupUI(PopupUI.PopupJiFenUI).GetComponent<PopupJiFenUI>().Init(point);
         }else
         {
-            string[] _keys = new string[] {"openid", "cpid", "jifen"};
-            string[] _values = new string[] { _userVo.openid, cpId, point.ToString() };
+            string[] keys = new string[] {"openid", "cpid", "jifen"};
+            string[] values = new string[] { _userVo.openid, cpId, point.ToString() };
 
             DebugUI.instance.LogMessage("AddPoint : " + _userVo.openid + "  cpid: " + cpId + "  point: " + point);
 
-            ConnectionManager.Instance.SendParamsHttpRequest(Protocol.SAVE_POINT, _keys, _values, 
+            ConnectionManager.Instance.SendParamsHttpRequest(Protocol.SAVE_POINT, keys, values, 
                 (JSONNode req, JSONNode resp) =>
                 {
                     if (resp == null) { return; }
@@ -283,9 +283,9 @@ public class UsersManager
     {
         if (_isUserInfoLoaded)
         {
-            string[] _keys = new string[] { "openid" };
-            string[] _values = new string[] { _userVo.openid };
-            ConnectionManager.Instance.SendParamsHttpRequest(Protocol.CHECK_VIP, _keys, _values,
+            string[] keys = new string[] { "openid" };
+            string[] values = new string[] { _userVo.openid };
+            ConnectionManager.Instance.SendParamsHttpRequest(Protocol.CHECK_VIP, keys, values,
                 (JSONNode req, JSONNode resp) =>
                 {
                     if (resp == null) { return; }
