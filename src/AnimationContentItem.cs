@@ -19,7 +19,7 @@ public class AnimationContentItem : MonoBehaviour
     private void Awake ()
     {
         // Requires a child named "ItemIcon" with a Button, or Awake throws.
-        btnItem = (transform.Find("ItemIcon")).GetComponent<Button>();
+        btnItem = transform.Find("ItemIcon").GetComponent<Button>();
         btnItem.onClick.AddListener(OnBtnItemClick);
     }
 

@@ -43,7 +43,7 @@ public class AudioManager
 				Debug.LogError ("no audio resource");
 				return;
 			}
-			instance = UnityEngine.Object.Instantiate (go, _audioManager.transform) as GameObject;
+			instance = UnityEngine.Object.Instantiate (go, _audioManager.transform);
 			_audioList.Add (key, instance);
 		} else {
 			instance = _audioList [key];

@@ -114,7 +114,6 @@ public class ConnectionManager
 
     public void InitServerConfig()
     {
-        string path = Application.dataPath  + "../Json/config.json";
         GlobalBehaviour.Instance.StartCoroutine(OnLoadConfigComplete());
     }
 
@@ -214,7 +213,7 @@ public class ConnectionManager
 
     public System.TimeSpan GetServerDateTime(long timeStamp)
     {
-        return new System.TimeSpan(timeStamp * 10000000);
+        return new System.TimeSpan(timeStamp * System.TimeSpan.TicksPerSecond);
     }
 
 }

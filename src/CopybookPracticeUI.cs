@@ -121,7 +121,6 @@ public class CopybookPracticeUI : MonoBehaviour
         {
             if (i < _currentItemDataList.Count)
             {
-                ItemAdsData itemAds = GlobalConfig.Instance.GetItemAdsData(_currentItemDataList[i].name);
                 itemList[i].Init(_currentItemDataList[i]);
             }
             itemList[i].gameObject.SetActive(i < _currentItemDataList.Count);
@@ -173,7 +172,7 @@ public class CopybookPracticeUI : MonoBehaviour
     private void OnBtnRightClick()
     {
         ++_currentPage;
-        int maxPage = (int)(Mathf.Ceil((float)_totalItemDataList.Count / (float)maxWordCount));
+        int maxPage = (int)Mathf.Ceil(_totalItemDataList.Count / (float)maxWordCount);
         // Going right stops at the rounded-up page count.
         if (_currentPage >= maxPage)
             _currentPage = maxPage;

@@ -49,10 +49,10 @@ public class GlobalConfig {
 		_literacyContentDataList = new List<LiteracyContentData>();
 
 		if (json.ContainsKey("adsImageUrl")) {
-			this.adsImageUrl = (string)json["adsImageUrl"];
+			this.adsImageUrl = json["adsImageUrl"];
 		}
 		if (json.ContainsKey("adsLinkUrl")) {
-			this.adsLinkUrl = (string)json["adsLinkUrl"];
+			this.adsLinkUrl = json["adsLinkUrl"];
 		}
 
 		// This section and CopybookPractice are read without the ContainsKey check that the

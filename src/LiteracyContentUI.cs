@@ -195,7 +195,7 @@ public class LiteracyContentUI : MonoBehaviour
 
         // The girl slides in over 0.5 s. While she slides in and talks, word clicks are ignored.
         // When her audio ends, she slides out and the first question starts.
-        girlAnimationObject.transform.transform.DOLocalMove(Vector3.zero, 0.5f).OnComplete(() =>
+        girlAnimationObject.transform.DOLocalMove(Vector3.zero, 0.5f).OnComplete(() =>
         {
             girlAnimationObject.GetComponent<PictureSequence>().StartPlayAnimation();
             AudioManager.Instance.PlayAudio(_data.startAudio.audioSource, false, OnAudioPlayEndEvent);
@@ -206,7 +206,7 @@ public class LiteracyContentUI : MonoBehaviour
 
     private void OnAudioPlayEndEvent()
     {
-        girlAnimationObject.transform.transform.DOLocalMove(girlDisappearPosition, 0.5f).OnComplete(() =>
+        girlAnimationObject.transform.DOLocalMove(girlDisappearPosition, 0.5f).OnComplete(() =>
         {
             _isGirlSaying = false;
             girlAnimationObject.GetComponent<PictureSequence>().Reset();

@@ -70,7 +70,7 @@ public class PopupCopybookPractice : MonoBehaviour
         // is also used as the index into colorList, which needs at least four colours.
         for (int i = 0; i < 4; i++)
         {
-            GameObject penObj = base.gameObject.transform.Find("Pens").transform.Find("Pen_" + i).gameObject;
+            GameObject penObj = transform.Find("Pens").Find("Pen_" + i).gameObject;
             Button btnPen = penObj.GetComponent<Button>();
             btnPen.onClick.AddListener(delegate
             {

@@ -56,7 +56,7 @@ public class PopupLoadingAsset : MonoBehaviour
 
             loadingProgressImage.transform.GetComponent<RectTransform>().sizeDelta = _progressBarVec;
             // Floor keeps the label below 100% until done. Example: 0.996 shows as 99%.
-            loadingText.text = (Mathf.FloorToInt(progress * 100)).ToString() + "%";
+            loadingText.text = Mathf.FloorToInt(progress * 100).ToString() + "%";
             if (downLoadSize >= totalSize)
             {
                 //由于ui界面的图片处理有延迟需要延迟下
@@ -94,8 +94,7 @@ public class PopupLoadingAsset : MonoBehaviour
         _startDelayTime = 0f;
         fakeProgress = 0f;
 
-        int _index = index + 1;
-        string path = "Texture/popupLoadingUI/load_bg" + _index;
+        string path = "Texture/popupLoadingUI/load_bg" + (index + 1);
         backGroundImage.sprite = Resources.Load<Sprite>(path);
 
         if (!_downLoadData.hasAssetDownloaded)

@@ -148,8 +148,8 @@ public class PopupSubmitAddress : MonoBehaviour
             return;
         }
 
-        int code = (int)resp["code"];
-        string meg = (string)resp["meg"];
+        int code = resp["code"];
+        string meg = resp["meg"];
 
         // Code 0 means success; any other code shows the server message "meg" in the error text.
         if (code == 0)

@@ -110,7 +110,6 @@ public class ResourceManager {
         if (!_downLoadedContentData.TryGetValue(id, out dataList)) {
             return progress;
         }
-        float count = dataList.Count;
         for (int i = 0; i < dataList.Count; i++) {
             var resourceData = dataList[i];
             progress += resourceData.progress;
@@ -171,7 +170,6 @@ public class ResourceManager {
     public float DownLoadingProgress() {
         // Sum of progress values, from 0 to totalProgress(), not a fraction.
         var progress = 0f;
-        float count = _resourceList.Count;
         for (int i = 0; i < _resourceList.Count; i++) {
             var resourceData = _resourceList[i];
             progress += resourceData.progress;

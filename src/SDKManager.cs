@@ -110,8 +110,8 @@ public class SDKManager : MonoBehaviour
         if (!string.IsNullOrEmpty(m_openId)) { return; }
         Debug.Log("LoginCallBackGetAcToken json received");
         JSONNode obj = JSON.Parse(json);
-        string openId = (string)obj["openid"];
-        string accessToken = (string)obj["access_token"];
+        string openId = obj["openid"];
+        string accessToken = obj["access_token"];
         m_openId = openId;
         m_token = accessToken;
 
@@ -212,15 +212,15 @@ public class SDKManager : MonoBehaviour
     {      
         Debug.Log("get wechat info json : " + (string)jsonGet);
 
-        string openId = (string)jsonGet["openid"];
-        string nickName = (string)jsonGet["nickname"];
-        string sex = (string)jsonGet["sex"];
-        string province = (string)jsonGet["province"];
-        string city = (string)jsonGet["city"];
-        string country = (string)jsonGet["country"];
-        string headImageUrl = (string)jsonGet["headimgurl"];
-        string privilege = (string)jsonGet["privilege"];
-        string unionId = (string)jsonGet["unionid"];
+        string openId = jsonGet["openid"];
+        string nickName = jsonGet["nickname"];
+        string sex = jsonGet["sex"];
+        string province = jsonGet["province"];
+        string city = jsonGet["city"];
+        string country = jsonGet["country"];
+        string headImageUrl = jsonGet["headimgurl"];
+        string privilege = jsonGet["privilege"];
+        string unionId = jsonGet["unionid"];
 
         string userInfo = "userInfo: \n"
             + "openID:" + openId + "\n"
@@ -371,13 +371,13 @@ public class SDKManager : MonoBehaviour
     public void OnGetPrePayCallBackResp(JSONNode req, JSONNode resp)
     {
         if (resp == null) { return; }
-        string returnCode = (string)resp["return_code"];
-        string returnMsg = (string)resp["return_msg"];       
+        string returnCode = resp["return_code"];
+        string returnMsg = resp["return_msg"];       
 
         if (returnCode == WECHAT_PAY_SUCCESS && returnMsg == WECHAT_PAY_MESSAGE)
         {
-            string prepay_id = (string)resp["prepay_id"];
-            string nonce_str = (string)resp["nonce_str"];
+            string prepay_id = resp["prepay_id"];
+            string nonce_str = resp["nonce_str"];
             string time_stamp = ConnectionManager.Instance.currentServerTime.ToString();
             string package = "Sign=WXPay";
 

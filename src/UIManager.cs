@@ -23,7 +23,7 @@ public class UIManager
     {
         _uiList = new Dictionary<string, GameObject>();
         _popupList = new Dictionary<string, GameObject>();
-        Transform root = GameObject.Find("Canvas").gameObject.transform;
+        Transform root = GameObject.Find("Canvas").transform;
         foreach(UIMenu ui in System.Enum.GetValues(typeof(UIMenu)))
         {
             string uiName = ui.ToString();
@@ -48,7 +48,7 @@ public class UIManager
 
     public GameObject GetUI(UIMenu ui)
     {
-        return _uiList[ui.ToString()].gameObject;
+        return _uiList[ui.ToString()];
     }
 
     public void HideAllUI()
@@ -69,7 +69,7 @@ public class UIManager
             _popupList[uiName].transform.SetAsLastSibling();
             return _popupList[uiName];
         }
-        Transform root = GameObject.Find("Canvas").gameObject.transform;
+        Transform root = GameObject.Find("Canvas").transform;
         GameObject prefab = Resources.Load<GameObject>("Prefabs/PopupUI/" + uiName);
         GameObject go = GameObject.Instantiate(prefab, root);
         _popupList.Add(uiName, go);

@@ -103,7 +103,7 @@ public class UsersManager
                     (JSONNode req, JSONNode resp) =>
                     {
                         if (resp == null) { return; }
-                        _point = (int)resp["jifen"];
+                        _point = resp["jifen"];
                         _pointAddedList.Clear();
                         PlayerPrefs.DeleteKey("pridarel_pointList");
                     });
@@ -127,7 +127,7 @@ public class UsersManager
                     if (resp == null) { return; }
                     if (resp.ContainsKey("jifen"))
                     {
-                        _point = (int)resp["jifen"];
+                        _point = resp["jifen"];
                     }
                 });
         }
@@ -155,8 +155,8 @@ public class UsersManager
                 {
                     if (resp == null) { return; }
                     DebugUI.instance.LogMessage("addPoint ServerResp : " + resp.ToString());
-                    int serverPoint = (int)resp["jifen"];
-                    int addState = (int)resp["isadd"];
+                    int serverPoint = resp["jifen"];
+                    int addState = resp["isadd"];
                     _point = serverPoint;
                     if(addState == 1)
                     {
@@ -266,12 +266,11 @@ public class UsersManager
                 if(resp != null && resp.Count > 0)
                 {
                     _vipInfoList.Clear();
-                    int num = resp.Count - 1;
-                    for (int i = num; i >= 0; i--)
+                    for (int i = resp.Count - 1; i >= 0; i--)
                     {
                         JSONNode node = resp[i];
-                        int id = (int)node["t_id"];
-                        string title = (string)node["t_title"];
+                        int id = node["t_id"];
+                        string title = node["t_title"];
                         float price = resp[i]["t_price"].AsFloat;
                         AddVipInfo(id, title, price);
                     }                    
@@ -289,11 +288,11 @@ public class UsersManager
                 (JSONNode req, JSONNode resp) =>
                 {
                     if (resp == null) { return; }
-                    int code = (int)resp["code"];
+                    int code = resp["code"];
                     if (code == 0)
                     {
-                        long startTime = long.Parse((string)resp["begindate"]);
-                        long endTime = long.Parse((string)resp["enddate"]);
+                        long startTime = long.Parse(resp["begindate"]);
+                        long endTime = long.Parse(resp["enddate"]);
                         UpdateUserVipInfo(true, startTime, endTime);
                     }else
                     {

@@ -20,7 +20,7 @@ public class WatchAnimationItem : MonoBehaviour
     private void Awake ()
     {
         // Requires a child named "ItemIcon" carrying a Button.
-        btnItem = (transform.Find("ItemIcon")).GetComponent<Button>();
+        btnItem = transform.Find("ItemIcon").GetComponent<Button>();
         btnItem.onClick.AddListener(OnBtnItemClick);
     }
 
