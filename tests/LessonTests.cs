@@ -127,7 +127,7 @@ public class LessonTests
         SDKManager.Instance.SendGetUserInfoRequest("o_user_1");
         App.Until(() => UsersManager.Instance.orderList.Any(o => o.productId == "105" && o.total_fee == 500));
 
-        // Issue 10 mend 2: the next lesson (4 items) starts at its first item with the left button off.
+        // The next lesson (4 items) starts at its first item with the left button off.
         App.Click("WatchItemAdsUI(Clone)/btnBack");
         OpenLesson(1);
         Assert.Equal(4, Items.childCount);
@@ -141,7 +141,7 @@ public class LessonTests
         App.Home();
         App.Click("btnZiTie");
         Assert.Equal("1/2", App.Text("txtPage"));
-        // Issue 10 mend 7: the 11 characters of free items come first.
+        // The 11 characters of free items come first.
         Assert.All(Enumerable.Range(0, 11), i => Assert.Equal(0, GlobalConfig.Instance.GetItemAdsData(App.Text("Item" + i + "/txtWord")).cost));
         App.Click("CopybookPracticeUI(Clone)/btnRight");
         App.Click("CopybookPracticeUI(Clone)/btnRight");

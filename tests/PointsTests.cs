@@ -58,7 +58,7 @@ public class PointsTests
         App.SignIn();
         App.Until(() => UsersManager.Instance.point == 155);
         Assert.False(PlayerPrefs.HasKey("pridarel_pointList"));
-        // Issue 10 mend 4: an award after the offline points were sent still shows its "+N".
+        // An award after the offline points were sent still shows its "+N".
         App.Click("SettingUI(Clone)/btnBack");
         LessonTests.OpenLesson(1);
         Assert.Equal("+5 160 5", Trace(1));
