@@ -6,7 +6,7 @@ public class ConfigKeys {
 	public static string RECIPIENT_CANT_EMPTY = "收件人信息不能为空!";
 	public static string PHONENUMBER_ERROR = "手机号码格式不正确!";
 	public static string QRCODE_ERROR = "二维码错误，请扫描正确的二维码!";
-	public static string EXCHANGE_MONTH_LIMITIED = "每月只能申请一次积分兑换";
+	public static string EXCHANGE_MONTH_LIMITED = "每月只能申请一次积分兑换";
 	/// <summary>
 	/// Thirty days in seconds: 30 × 86400 = 2592000.
 	/// </summary>

@@ -35,7 +35,7 @@ public class WatchItemAdsUI : MonoBehaviour
     private List<WatchAdsItem> _itemList;
     private int _currentIndex;
     private bool _isHandMoveEnd;
-    private Rect _FullScreenRect = new Rect(0, 0, 1, 1);
+    private Rect _fullScreenRect = new Rect(0, 0, 1, 1);
     private Rect _normalRect = new Rect(0.15f, 0.23f, 0.6f, 0.6f);
     private bool _isFullScreen;
     private bool m_isPause;

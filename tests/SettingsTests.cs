@@ -152,7 +152,7 @@ public class SettingsTests
         Assert.False(App.Active("PopupSubmitAddress(Clone)"));
         UIManager.Instance.ShowPopupUI(PopupUI.PopupSubmitAddress);
         Submit();
-        App.Until(() => App.Text("txtError") == ConfigKeys.EXCHANGE_MONTH_LIMITIED);
+        App.Until(() => App.Text("txtError") == ConfigKeys.EXCHANGE_MONTH_LIMITED);
         Assert.Contains("OpenURL http://www.kidsapp.example/Userag.html", Printed(() => App.Click("btnRule")));
         App.StopServer();
         Submit();
