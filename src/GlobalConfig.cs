@@ -209,11 +209,14 @@ public class GlobalConfig {
 	public ItemAdsData GetItemAdsDataWithId(string productId, string itemId) {
 		// itemId is an integer string. Example: "3" matches the item whose id is 3; a missing or
 		// non-numeric itemId matches no item.
+		if (!int.TryParse(itemId, out int id)) {
+			return null;
+		}
 		for (int i = 0; i < _pictureLiteracyDataList.Count; i++) {
 			if (_pictureLiteracyDataList[i].id == productId) {
 				for (int j = 0; j < _pictureLiteracyDataList[i].itemList.Count; j++) {
 					var pictureAdsData = _pictureLiteracyDataList[i].itemList[j];
-					if (int.TryParse(itemId, out int id) && pictureAdsData.id == id) {
+					if (pictureAdsData.id == id) {
 						return pictureAdsData;
 					}
 				}
